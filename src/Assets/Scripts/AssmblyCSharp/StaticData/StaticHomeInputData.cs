@@ -1,0 +1,4 @@
+public static class StaticHomeInputData
+{
+    public static bool isAdventure { get; set; }
+}

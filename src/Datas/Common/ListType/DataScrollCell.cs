@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class DataScrollCell : MonoBehaviour
+{
+	public virtual void UpdateContent(params object[] objects)
+	{
+
+	}
+}
