@@ -2,7 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using path_data_reader;
 
 public static class StaticTextLoader
 {

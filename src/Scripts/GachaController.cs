@@ -5,7 +5,7 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using GameClass;
-using GameData;
+using static GameData;
 
 public class GachaController : MonoBehaviour {
   private enum eState {

@@ -1,9 +1,5 @@
-using DarkTonic.MasterAudio;
 using System.Linq;
 using UnityEngine;
-using BrirozaNewLib;
-using BrirozaNewLib.Animation;
-using BrirozaNewLib.Sound;
 
 public class StageSelectBackGroundController : MonoBehaviour
 {

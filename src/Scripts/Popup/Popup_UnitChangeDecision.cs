@@ -1,7 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
 using GameClass;
-using GameData;
+using static GameData;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,6 +1,6 @@
 using System.Collections;
 using GameClass;
-using GameData;
+using static GameData;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

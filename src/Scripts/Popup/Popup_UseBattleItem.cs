@@ -5,7 +5,7 @@ using UnityEngine.Events;
 using UnityEngine.UI;
 using TMPro;
 using GameClass;
-using GameData;
+using static GameData;
 
 public class Popup_UseBattleItem : PopupBase
 {

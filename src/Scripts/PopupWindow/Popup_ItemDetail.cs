@@ -3,7 +3,7 @@ using System.Collections;
 using UnityEngine;
 using UnityEngine.Events;
 using TMPro;
-using s_item_text;
+using static s_item_text;
 
 /// <summary>
 /// アイテムの詳細を表示するポップアップ.

@@ -6,7 +6,7 @@ using UnityEngine;
 using TMPro;
 
 using GameClass;
-using UserData;
+using static UserData;
 
 /// <summary>
 /// アイテム/経験値等のゲット通知クラス

@@ -1,4 +1,4 @@
-using s_window_text;
+using static s_window_text;
 
 public static class DeckChangeUiUtil {
     /// <summary>

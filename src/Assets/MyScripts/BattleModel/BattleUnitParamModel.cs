@@ -1,9 +1,9 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
-using GameData;
+using static GameData;
 using GameClass;
-using UserData;
+using static UserData;
 using System.Linq;
 
 /// <summary>

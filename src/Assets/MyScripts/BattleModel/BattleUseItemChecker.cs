@@ -1,9 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
-using GameData;
+using static GameData;
 using GameClass;
-using UserData;
+using static UserData;
 using UnityEngine;
 
 /// <summary>

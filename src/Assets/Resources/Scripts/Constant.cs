@@ -324,7 +324,9 @@ public static class GameDataWarehouse
 	{
 		None,
 		Add,
-		Normal
+		Normal,
+		FOR_LOBBY = Add,
+		OTHER = Normal
 	}
 	public static string GetUnitTypeBackEmptySpriteName ( eUnitEmptyType _type )
 	{

@@ -1,8 +1,6 @@
 using System.Linq;
 using UnityEngine;
-using GameData;
-using Battle3DDefine;
-using BattleCS;
+using static GameData;
 
 public class BattlePartyData
 {

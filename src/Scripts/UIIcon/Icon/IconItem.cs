@@ -1,6 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
-using GameData;
+using static GameData;
 using System.Collections;
 using System.Collections.Generic;
 using TMPro;

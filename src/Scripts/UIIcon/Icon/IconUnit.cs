@@ -1,7 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 using TMPro;
-using GameData;
+using static GameData;
 using System.Collections;
 using System.Collections.Generic;
 

@@ -2,7 +2,7 @@ using UnityEngine;
 using System.Collections;
 using UIIcon;
 using UnityEngine.UI;
-using GameData;
+using static GameData;
 
 /// <summary>
 /// ステージ情報画面のキャラクターアイコン

@@ -2,8 +2,8 @@ using UnityEngine;
 using System.Linq;
 using TMPro;
 using GameClass;
-using GameData;
-using UserData;
+using static GameData;
+using static UserData;
 
 public class GachaUI : MonoBehaviour
 {

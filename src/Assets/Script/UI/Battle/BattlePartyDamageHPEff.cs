@@ -2,8 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using TMPro;
 using System.Linq;
-using Extensions;
-using GameData;
+using static GameData;
 
 public class BattlePartyDamageHPEff : AnimationEff
 {

@@ -1,7 +1,5 @@
 using UnityEngine;
 using System;
-using Extensions;
-using BattleCS;
 
 public class BattleSkillAnimationEff : AnimationEff, IPlayObject
 {

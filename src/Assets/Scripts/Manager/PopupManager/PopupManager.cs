@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using Constant;
+using static GameDataWarehouse;
 
 public class PopupManager : MonoBehaviour
 {

@@ -1,5 +1,5 @@
 using UnityEngine;
-using Constant;
+using static GameDataWarehouse;
 
 /// <summary>
 /// iMobile広告を簡単に表示するためのヘルパークラス

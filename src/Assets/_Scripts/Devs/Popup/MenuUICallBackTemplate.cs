@@ -1,5 +1,4 @@
 using System;
-using Cute;
 
 public static class MenuUICallBackTemplate
 {

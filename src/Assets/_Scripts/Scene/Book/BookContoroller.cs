@@ -3,9 +3,9 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using TMPro;
-using GameData;
+using static GameData;
 using GameClass;
-using UserData;
+using static UserData;
 
 public class BookContoroller : MonoBehaviour
 {

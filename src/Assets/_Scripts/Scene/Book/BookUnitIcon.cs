@@ -1,7 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
-using GameData;
-using UserData;
+using static GameData;
+using static UserData;
 using System.Linq;
 
 public class BookUnitIcon : MonoBehaviour

@@ -1,7 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
-using GameData;
-using UserData;
+using static GameData;
+using static UserData;
 
 /// <summary>
 /// ユニット図鑑スクロールセル

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
-using GameData;
+using static GameData;
 using static DB;
 
 public static class UnitFilter

@@ -1,6 +1,5 @@
 using System;
-using GameData;
-using MC;
+using static GameData;
 using UnityEngine;
 
 public class WebViewService

@@ -4,7 +4,7 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using TMPro;
-using GameDataWarehouse;
+using static GameDataWarehouse;
 
 public class RouletteResultConfirm : BackButtonBaseComponent, IRouletteConfirm
 {

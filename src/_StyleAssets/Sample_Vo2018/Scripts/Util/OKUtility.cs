@@ -1,6 +1,6 @@
 using System;
 using UnityEngine;
-using Constant;
+using static GameDataWarehouse;
 using System.Linq;
 using System.Text;
 

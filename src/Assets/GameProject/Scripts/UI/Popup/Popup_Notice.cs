@@ -7,7 +7,6 @@ using UnityEngine;
 using MiniJSON;
 using TMPro;
 using UnityEngine.UI;
-using AppAdvisory.SRPG;
 
 public class Popup_Notice : PopupBase
 {

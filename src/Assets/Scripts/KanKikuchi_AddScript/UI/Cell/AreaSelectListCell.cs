@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using TMPro;
 using System;
-using LapisData;
 
 public class AreaSelectListCell : DataScrollCell {
   //----- params -----

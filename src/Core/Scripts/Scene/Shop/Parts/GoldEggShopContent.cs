@@ -2,7 +2,7 @@ using System;
 using TMPro;
 using UnityEngine;
 
-using SystemData;
+using static SystemData;
 
 public class GoldEggShopContent : MonoBehaviour
 {

@@ -4,7 +4,7 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 
-using SystemData;
+using static SystemData;
 using UIIcon;
 
 public class LimititemShopContent : MonoBehaviour

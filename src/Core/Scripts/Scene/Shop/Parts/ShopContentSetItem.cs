@@ -3,7 +3,7 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 
-using SystemData;
+using static SystemData;
 
 public class ShopContentSetItem : MonoBehaviour
 {

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using TMPro;
 using UnityEngine.UI;
-using AppAdvisory.SRPG;
 
 public class Popup_Notice_Detail : PopupBase
 {

@@ -1,4 +1,4 @@
-using GameData;
+using static GameData;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;

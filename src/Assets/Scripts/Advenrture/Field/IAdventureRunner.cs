@@ -1,0 +1,6 @@
+/// <summary>
+/// アドベンチャーを実行するもの (AdventureFieldEventRunner) の目印
+/// </summary>
+public interface IAdventureRunner
+{
+}

@@ -1,0 +1,12 @@
+using UnityEngine;
+
+namespace UIIcon
+{
+	/// <summary>
+	/// UIアイコン
+	/// </summary>
+	public interface IUiIcon
+	{
+		GameObject GetGameObject();
+	}
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// アニメから音を鳴らすもの (AnimationSound) の目印
+/// </summary>
+public interface IAnimationSoundCaller
+{
+}

@@ -1,0 +1,165 @@
+// Stand-in for Unity's prefab assets: builds a prefab GameObject (an asset, outside the scene) from a
+// `.prefab` text file that names the root's component types, one to a line, and fills every empty
+// serialized reference: a Component gets a child carrying it, a GameObject an empty child, a
+// [Serializable] class a new instance, arrays and lists are empty.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+
+namespace UnityEngine
+{
+	internal static class PrefabBuilder
+	{
+		const int MaxDepth = 8;             // levels of children below the root
+		const int MaxObjects = 4000;        // GameObjects in one prefab
+
+		// The stand-in's own base classes: their fields are the engine's state, not references to fill.
+		static readonly HashSet<Type> s_engineBases = new HashSet<Type>
+		{
+			typeof(Object), typeof(Component), typeof(Behaviour), typeof(MonoBehaviour), typeof(Transform), typeof(RectTransform), typeof(GameObject),
+		};
+
+		/// <summary>Builds the prefab named `name` from the file's list of component types.</summary>
+		internal static GameObject Build(string name, string file)
+		{
+			var types = new List<Type>();
+			int lineNo = 0;
+			foreach (var raw in File.ReadAllLines(file))
+			{
+				lineNo++;
+				var line = raw.Trim();
+				if (line.Length == 0 || line.StartsWith("#") || line.StartsWith("//")) continue;
+				var t = FindType(line);
+				if (t == null) { Debug.LogError("Prefab " + file + ":" + lineNo + ": no component type named " + line); continue; }
+				if (!typeof(Component).IsAssignableFrom(t) || t.IsAbstract) { Debug.LogError("Prefab " + file + ":" + lineNo + ": " + line + " is not a component that can be added"); continue; }
+				types.Add(t);
+			}
+			var state = new State();
+			bool rect = types.Any(t => typeof(RectTransform).IsAssignableFrom(t));
+			var root = GameObject.CreateAsset(name, rect);
+			state.count = 1;
+			foreach (var t in types)
+				if (!typeof(Transform).IsAssignableFrom(t)) root.AddComponent(t);
+			Fill(root, types.Where(t => !typeof(Transform).IsAssignableFrom(t)).ToList(), 0, state);
+			if (state.truncated) Debug.LogWarning("Prefab " + name + ": stopped filling references after " + MaxObjects + " objects");
+			return root;
+		}
+
+		sealed class State
+		{
+			public int count;
+			public bool truncated;
+		}
+
+		/// <summary>Fills the empty references of every component on `go`; `building` holds the types on the way from the root.</summary>
+		static void Fill(GameObject go, List<Type> building, int depth, State state)
+		{
+			foreach (var c in go.GetComponents(typeof(Component)))
+				FillObject(c, go, building, depth, state);
+		}
+
+		static void FillObject(object target, GameObject owner, List<Type> building, int depth, State state)
+		{
+			foreach (var f in UnitySerialization.Fields(target.GetType()))
+			{
+				if (s_engineBases.Contains(f.DeclaringType)) continue;
+				var ft = f.FieldType;
+				var value = f.GetValue(target);
+				if (value != null)
+				{
+					// A [Serializable] instance made by the constructor: fill what it leaves empty.
+					if (!ft.IsValueType && UnitySerialization.IsSerializableClassOrStruct(ft) && !building.Contains(ft) && depth < MaxDepth)
+					{
+						building.Add(ft);
+						FillObject(value, owner, building, depth, state);
+						building.RemoveAt(building.Count - 1);
+					}
+					continue;
+				}
+				if (ft == typeof(string)) { f.SetValue(target, ""); continue; }
+				if (ft.IsArray) { f.SetValue(target, Array.CreateInstance(ft.GetElementType(), 0)); continue; }
+				if (UnitySerialization.IsList(ft)) { f.SetValue(target, Activator.CreateInstance(ft)); continue; }
+				if (ft == typeof(GameObject))
+				{
+					if (!Room(depth, state)) continue;
+					f.SetValue(target, NewChild(owner, f.Name, false));
+					continue;
+				}
+				if (typeof(Component).IsAssignableFrom(ft))
+				{
+					bool isTransform = typeof(Transform).IsAssignableFrom(ft);
+					// The stand-in's own components (Toggle, ScrollRect, ...) get only their Transforms (a content, a
+					// fill rect): their other references (a ToggleGroup, a Scrollbar) are optional in Unity and change behaviour.
+					if (!isTransform && IsEngineField(f)) continue;
+					if (ft.IsAbstract || (!isTransform && building.Contains(ft)) || !Room(depth, state)) continue;
+					var child = NewChild(owner, f.Name, typeof(RectTransform).IsAssignableFrom(ft));
+					if (isTransform) { f.SetValue(target, child.transform); continue; }
+					var c = child.AddComponent(ft);
+					building.Add(ft);
+					Fill(child, building, depth + 1, state);
+					building.RemoveAt(building.Count - 1);
+					f.SetValue(target, c);
+					continue;
+				}
+				if (UnitySerialization.IsSerializableClassOrStruct(ft) && !ft.IsValueType)
+				{
+					if (building.Contains(ft) || depth >= MaxDepth) continue;
+					var instance = UnitySerialization.NewInstance(ft);
+					building.Add(ft);
+					FillObject(instance, owner, building, depth, state);
+					building.RemoveAt(building.Count - 1);
+					f.SetValue(target, instance);
+				}
+				// Other Unity objects (sprites, sounds, ScriptableObjects, ...) stay empty.
+			}
+		}
+
+		static bool IsEngineField(FieldInfo f)
+		{
+			return f.DeclaringType.Assembly == typeof(Component).Assembly;
+		}
+
+		static bool Room(int depth, State state)
+		{
+			if (depth >= MaxDepth) return false;
+			if (state.count >= MaxObjects) { state.truncated = true; return false; }
+			state.count++;
+			return true;
+		}
+
+		/// <summary>An asset child of `owner`; it has a RectTransform where asked or where its parent has one (UI).</summary>
+		static GameObject NewChild(GameObject owner, string name, bool rect)
+		{
+			var child = GameObject.CreateAsset(name, rect || owner.transform is RectTransform);
+			child.transform.SetParent(owner.transform, false);
+			return child;
+		}
+
+		/// <summary>A type by its full name in any loaded assembly (or by its short name, where only one type has it).</summary>
+		static Type FindType(string name)
+		{
+			var assemblies = AppDomain.CurrentDomain.GetAssemblies();
+			foreach (var a in assemblies)
+			{
+				var t = a.GetType(name, false);
+				if (t != null) return t;
+			}
+			Type found = null;
+			foreach (var a in assemblies)
+			{
+				Type[] types;
+				try { types = a.GetTypes(); }
+				catch (ReflectionTypeLoadException e) { types = e.Types.Where(t => t != null).ToArray(); }
+				foreach (var t in types)
+				{
+					if (t.Name != name || !typeof(Component).IsAssignableFrom(t)) continue;
+					if (found != null && found != t) return null;
+					found = t;
+				}
+			}
+			return found;
+		}
+	}
+}
