@@ -3,7 +3,7 @@
 using System;
 using System.Collections.Generic;
 
-namespace GameServer
+namespace GameServerStandIn
 {
 	public sealed class BinWriter
 	{
