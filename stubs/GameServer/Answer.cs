@@ -22,8 +22,6 @@ namespace GameServerStandIn
 
 		private readonly List<Action<BinWriter>> m_blocks = new List<Action<BinWriter>>();
 
-		public int BlockCount { get { return m_blocks.Count; } }
-
 		public void Add(Action<BinWriter> _block)
 		{
 			m_blocks.Add(_block);

@@ -422,10 +422,12 @@ namespace GameServerStandIn
 			}
 
 			StageProgress p = new StageProgress { StageId = stageId, IsFirstStage = state == StageClearState.New };
-			List<int> bosses = stage.boss_enemy_ids ?? (stage.enemy_ids.Count > 0 ? new List<int> { stage.enemy_ids[stage.enemy_ids.Count - 1] } : new List<int>());
-			foreach (int enemyId in stage.enemy_ids)
+			for (int i = 0; i < stage.enemy_ids.Count; i++)
 			{
-				p.Enemies.Add(NewEnemy(enemyId, bosses.Contains(enemyId)));
+				int enemyId = stage.enemy_ids[i];
+				// the boss: the ids the stage names, or else the last enemy
+				bool isBoss = stage.boss_enemy_ids != null ? stage.boss_enemy_ids.Contains(enemyId) : i == stage.enemy_ids.Count - 1;
+				p.Enemies.Add(NewEnemy(enemyId, isBoss));
 			}
 			foreach (SeedBox box in stage.boxes)
 			{

@@ -9,8 +9,6 @@ namespace GameServerStandIn
 	{
 		private readonly List<byte> m_bytes = new List<byte>();
 
-		public int Length { get { return m_bytes.Count; } }
-
 		public byte[] ToArray()
 		{
 			return m_bytes.ToArray();
@@ -48,41 +46,15 @@ namespace GameServerStandIn
 			m_bytes.Add((byte)((_value >> 24) & 0xff));
 		}
 
-		// BinUtils.ReadLong: 8 bytes, little endian
-		public void WriteLong(ulong _value)
-		{
-			for (int i = 0; i < 8; i++)
-			{
-				m_bytes.Add((byte)((_value >> (8 * i)) & 0xff));
-			}
-		}
-
-		// BinUtils.ReadString(buf, ptr, false): 1 byte length, then one byte per char (Latin-1).
-		// With _lengthAsShort: 2 byte length (ReadString(buf, ptr, true)).
-		public void WriteString(string _value, bool _lengthAsShort = false)
+		// BinUtils.ReadString(buf, ptr, false): 1 byte length, then one byte per char (Latin-1)
+		public void WriteString(string _value)
 		{
 			_value = _value ?? string.Empty;
-			int max = _lengthAsShort ? short.MaxValue : byte.MaxValue;
-			if (_value.Length > max)
+			if (_value.Length > byte.MaxValue)
 			{
-				throw new ArgumentException("string longer than " + max + " chars: " + _value);
+				throw new ArgumentException("string longer than " + byte.MaxValue + " chars: " + _value);
 			}
-			if (_lengthAsShort)
-			{
-				WriteShort(_value.Length);
-			}
-			else
-			{
-				WriteByte(_value.Length);
-			}
-			WriteLatin1(_value);
-		}
-
-		// BinUtils.ReadBigString: 4 byte length, then one byte per char.
-		public void WriteBigString(string _value)
-		{
-			_value = _value ?? string.Empty;
-			WriteInt(_value.Length);
+			WriteByte(_value.Length);
 			WriteLatin1(_value);
 		}
 
@@ -96,14 +68,6 @@ namespace GameServerStandIn
 				throw new ArgumentException("text longer than " + short.MaxValue + " chars");
 			}
 			WriteShort(_value.Length);
-			WriteUtf16(_value);
-		}
-
-		// BinUtils.ReadBigUnicode: 4 byte length in chars, then UTF-16 LE.
-		public void WriteBigUnicode(string _value)
-		{
-			_value = ToWire(_value);
-			WriteInt(_value.Length);
 			WriteUtf16(_value);
 		}
 
@@ -131,11 +95,6 @@ namespace GameServerStandIn
 				m_bytes.Add((byte)(_value[i] & 0xff));
 				m_bytes.Add((byte)(_value[i] >> 8));
 			}
-		}
-
-		public void WriteBytes(byte[] _bytes)
-		{
-			m_bytes.AddRange(_bytes);
 		}
 	}
 }

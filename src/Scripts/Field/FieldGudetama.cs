@@ -188,7 +188,7 @@ public class FieldGudetama : MonoBehaviour
 
     private bool IsNoneDirectionCell(int row, int col, TileMapData map_data)
     {
-        return map_data.road_trigger_tiles[row, col] == (int)(TileMapData.EventTriggerTile.NONE);
+        return map_data.road_trigger_tiles[row, col] == (int)(TileMapData.Tile.eDirection.None);
     }
 
     public void OnStop()

@@ -453,7 +453,7 @@ public class BinaryLoader
 			ret_data.shop_datas[i].eventId = (int)BinUtils.ReadInt( buffer , pointer );pointer += 4;
 			ret_data.shop_datas[i].setItemId = (int)BinUtils.ReadInt( buffer , pointer );pointer += 4;
 
-			int count2 = (int)BinUtils.ReadShort( buffer , pointer );pointer += 2;
+			count2 = (int)BinUtils.ReadShort( buffer , pointer );pointer += 2;
 			ret_data.shop_datas[i].content = new SystemData.ShopContentData[count2];
 			for( int j = 0 ; j < count2 ; j++ ){
 				ret_data.shop_datas[i].content[j] = new SystemData.ShopContentData();

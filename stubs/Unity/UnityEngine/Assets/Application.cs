@@ -37,6 +37,7 @@ namespace UnityEngine
 		}
 
 		public static string productName { get { return "GudetamaQuest"; } }
+		public static int targetFrameRate { get; set; } = -1;
 
 		public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
 

@@ -83,6 +83,12 @@ namespace UnityEngine
 			co.Step();
 			return co;
 		}
+		public Coroutine StartCoroutine(string methodName, object value)
+		{
+			var m = Lifecycle.Find(GetType(), methodName, value == null ? 0 : 1);
+			if (m == null) { Debug.LogError("Coroutine '" + methodName + "' couldn't be started!"); return null; }
+			return StartCoroutine((IEnumerator)m.Invoke(this, value == null ? null : new[] { value }));
+		}
 		public void StopCoroutine(Coroutine routine) { if (routine != null) routine.Stop(); }
 		public void StopCoroutine(IEnumerator routine)
 		{

@@ -40,7 +40,7 @@ public class BookUnitIcon : MonoBehaviour
 		}
 		else
 		{
-			EncounterUnit retEncValue = DB.GetEncounterUnit(unit_data.unitId);
+			SystemData.EncounterUnit retEncValue = DB.GetEncounterUnit(unit_data.unitId);
 			if(retEncValue != null)
 			{
 				m_eIconState = eIconState.Encounter;
