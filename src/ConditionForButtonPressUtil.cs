@@ -2,7 +2,7 @@ using UnityEngine;
 
 public static class ConditionForButtonPressUtil
 {
-	public static bool CanCommonPress( Transform _transform )
+	public static bool CanCommonPress( this Transform _transform )
 	{
 		PopupBase	myPopup		= GetMyPopup( _transform );
 

@@ -511,7 +511,7 @@ public static class StaticTextLoader
 	/// 指定したキーから文字列を返します
 	/// </summary>
 	/// <param name="_path"></param>
-	public static string GetBranchText(string[] _path)
+	public static string GetBranchText(params string[] _path)
 	{
 		if (mBranchTableText_Branch == null) return string.Empty;
 		var record = DataBranchUtil.Get(mBranchTableText_Branch, _path);

@@ -250,7 +250,7 @@ public class GachaController : MonoBehaviour {
       //表示用データがあるならエラー表示
       PopupManager.Instance.CreateCommonPopup(
           window_txt,
-          (this.mSelectGacha.gachaType == eGatchaType.GOLD_EGG_ONLY ? Popup_Common.eButtonType.SellStart : Popup_Common.eButtonType.OkOnly),
+          (this.mSelectGacha.gachaType == eGatchaType.GOLD_EGG_ONLY ? Popup_Common.eButtonType.OkCancel : Popup_Common.eButtonType.OkOnly),
           () => {
             if (this.mSelectGacha.gachaType == eGatchaType.GOLD_EGG_ONLY) {
               PopupManager.Instance.Open<Popup_Shop_Goldegg>();
@@ -448,7 +448,7 @@ public class GachaController : MonoBehaviour {
           StaticResourcePool.GetAsync_UiIconObject(
             StaticResourcePool.eIconResourceType.IconJob,
             (asset) => {
-              GameData.JobUnitData unit = GameData.DB.GetJobUnitData(_asset_data.id);
+              GameData.JobUnitData unit = DB.GetJobUnitData(_asset_data.id);
 
               UIIcon.IconJob job_view = GameObject.Instantiate(asset, parent).GetComponent<UIIcon.IconJob>();
               this.mGachaResultIcons.Add(job_view.gameObject);

@@ -58,7 +58,7 @@ public class StageUnitIconList : MonoBehaviour
     {
     }
 
-    public IEnumerator StartSetupIcons(int _stageId, MonoBehaviour _coroutineOwner, bool _isTown, bool _isPreLoad)
+    public IEnumerator StartSetupIcons(int _stageId, MonoBehaviour _coroutineOwner, bool _isTown, bool _isPreLoad = false)
     {
         m_owner = _coroutineOwner;
         m_havingOver = false;

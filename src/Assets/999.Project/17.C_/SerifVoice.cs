@@ -439,7 +439,7 @@ public class SerifVoice
 	}
 	
 	// 指定された音声からランダムで再生
-	public void PlayRandom( List<SoundManager.VOICE_IDS> voiceIdList, VoiceType type)
+	public void PlayRandom( List<SoundManager.VOICE_IDS> voiceIdList, VoiceType type = VoiceType.system_voice)
 	{
 		int index = Random.Range(0, voiceIdList.Count);
 		Play((int)voiceIdList[index], type);

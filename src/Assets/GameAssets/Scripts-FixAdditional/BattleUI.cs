@@ -709,7 +709,7 @@ public class BattleUI : BackButtonBaseComponent
 		if (null != m_shield_view)
 		{
 			m_shield_view.UpdateHP();
-			m_shield_view.SetView(normal_power < GameDataWarehouse.PARTY_WARNING_HP_LINE ? ShieldView.eViewType.Danger : ShieldView.eViewType.Normal);
+			m_shield_view.SetView(normal_power < GameDataWarehouse.PARTY_WARNING_HP_LINE ? ShieldView.eViewType.Warning : ShieldView.eViewType.Normal);
 		}
 
 		if (null != m_shield_icon)

@@ -229,7 +229,7 @@ public static class NullCheckUtil
 	/// <summary>
 	/// 拡張メソッド：指定した配列の要素の値をキャストして返す。失敗時は null が返る。
 	/// </summary>
-	public static T GetDataFromObjectArray<T>( this object[] _objects, int _index )
+	public static T GetDataFromObjectArray<T>( this object[] _objects, int _index = 0 )
 	{
 		if( _objects.IsNullOrEmpty_Collection() == true )
 		{

@@ -26,7 +26,7 @@ public class EventCalendar : MonoBehaviour
 		return check_date(tmp);
 	}
 
-	public static SystemData.EventData GetEventDataByCategory(GameClass.eEventCategory _category, bool is_enable)
+	public static SystemData.EventData GetEventDataByCategory(GameClass.eEventCategory _category, bool is_enable = true)
 	{
 		if (DB.mEventData == null || DB.mEventData.Length <= 0)
 		{

@@ -292,6 +292,8 @@ public class SoundManager : Singleton<SoundManager>
 		VOICE_SYSTEM_BATTLE_CONTINUE2 = 35,	// 「つづける」 男
 		VOICE_SYSTEM_APP_QUIT1 = 36,
 		VOICE_SYSTEM_APP_QUIT2 = 37,
+		VOICE_SYSTEM_COMMAND_SETTING1 = 38,
+		VOICE_SYSTEM_WARNING1 = 39,
 	}
 
 	/// <summary>

@@ -303,7 +303,7 @@ public class RouletteManager:MonoBehaviour {
 		m_roulette.OnPressScreen();
 		if (m_roulette.getRouletteState == RouletteViewCircle.eRouletteState.Stopping) {
 			m_roulette_ui.ChangeUIView(RouletteViewUI.eViewKey.Stopping);
-		} else if (m_roulette.getRouletteState == RouletteViewCircle.eRouletteState.Starting || m_roulette.getRouletteState == RouletteViewCircle.eRouletteState.Ready) {
+		} else if (m_roulette.getRouletteState == RouletteViewCircle.eRouletteState.Starting || m_roulette.getRouletteState == RouletteViewCircle.eRouletteState.StartWait) {
 			m_roulette_ui.ChangeUIView(RouletteViewUI.eViewKey.WaitStopTap);
 		}
 	}
@@ -320,7 +320,7 @@ public class RouletteManager:MonoBehaviour {
 			return;
 		}
 
-		if (m_roulette.getRouletteState != RouletteViewCircle.eRouletteState.Ready) { return; }
+		if (m_roulette.getRouletteState != RouletteViewCircle.eRouletteState.StartWait) { return; }
 		isEnableInput = false;
 	}
 

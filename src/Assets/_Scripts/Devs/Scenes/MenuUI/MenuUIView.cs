@@ -103,7 +103,7 @@ public class MenuUIView : MenuUIViewBase
         this.PlayPressSound();
 
         // ボイス (([351]お知らせを見る))
-        m_system_voice.Play( ( int )SoundManager.VOICE_IDS.VOICE_SYSTEM_INFORMATION1, SerifVoice.VoiceType.system_voice );
+        m_system_voice.Play( ( int )SoundManager.VOICE_IDS.VOICE_SYSTEM_INFO, SerifVoice.VoiceType.system_voice );
 
         NullCheckUtil.Execute_Action( onPressNotice );
     }
@@ -115,7 +115,7 @@ public class MenuUIView : MenuUIViewBase
         this.PlayPressSound();
 
         // ボイス (([261]プレゼントボックスを開く))
-        m_system_voice.Play( ( int )SoundManager.VOICE_IDS.VOICE_SYSTEM_PRESENT1, SerifVoice.VoiceType.system_voice );
+        m_system_voice.Play( ( int )SoundManager.VOICE_IDS.VOICE_SYSTEM_PRESENT, SerifVoice.VoiceType.system_voice );
 
         NullCheckUtil.Execute_Action( onPressGift );
     }
@@ -245,7 +245,7 @@ public class MenuUIView : MenuUIViewBase
         this.PlayPressSound();
 
         // ボイス (([211]設定を変更する))
-        m_system_voice.Play( ( int )SoundManager.VOICE_IDS.VOICE_SYSTEM_SETTING1, SerifVoice.VoiceType.system_voice );
+        m_system_voice.Play( ( int )SoundManager.VOICE_IDS.VOICE_SYSTEM_SETTING, SerifVoice.VoiceType.system_voice );
 
         NullCheckUtil.Execute_Action( onPressSettings );
     }
@@ -257,7 +257,7 @@ public class MenuUIView : MenuUIViewBase
         this.PlayPressSound();
 
         // ボイス (([221]ヘルプを参照する))
-        m_system_voice.Play( ( int )SoundManager.VOICE_IDS.VOICE_SYSTEM_HELP1, SerifVoice.VoiceType.system_voice );
+        m_system_voice.Play( ( int )SoundManager.VOICE_IDS.VOICE_SYSTEM_HELP, SerifVoice.VoiceType.system_voice );
 
         NullCheckUtil.Execute_Action( onPressHelp );
     }
