@@ -186,26 +186,10 @@ namespace AssetBundles
 			UnityEngine.Object asset;
 			if (!assets.TryGetValue(key, out asset) || asset == null)
 			{
-				asset = LoadFromFolder(s_bundleFolders[bundle], assetName, type);
+				asset = Resources.LoadFromFolder(s_bundleFolders[bundle], assetName, type);
 				if (asset != null) assets[key] = asset;
 			}
 			return new AssetBundleLoadAssetOperation(asset);
-		}
-
-		/// <summary>Loads `path` below `folder` by the Unity stand-in's Resources rules.</summary>
-		static UnityEngine.Object LoadFromFolder(string folder, string path, Type type)
-		{
-			// Resources reads one folder at a time: point it at the bundles' folder for this load, then back.
-			string resourcesRoot = Resources.RootPath;
-			Resources.RootPath = folder;
-			try
-			{
-				return Resources.Load(path, type);
-			}
-			finally
-			{
-				Resources.RootPath = resourcesRoot;
-			}
 		}
 
 		public static void UnloadAssetBundle(string assetBundleName)

@@ -1,10 +1,12 @@
 using System.Collections;
+using System.Linq;
 using UnityEngine;
+using UnityEngine.Purchasing;
 
 /// <summary>
 /// 最初のシーン（お知らせ）
 /// タイトルを開く前に必要なもの（サーバーの初期化と全データ取得、アセットバンドルの確認とダウンロード、
-/// マスターデータの読み込み）を済ませて、タイトルへ切り替える
+/// 広告と課金の準備、マスターデータの読み込み）を済ませて、タイトルへ切り替える
 /// </summary>
 public class Scene_Announce : SceneBase
 {
@@ -22,6 +24,13 @@ public class Scene_Announce : SceneBase
 		{
 			yield return null;
 		}
+
+		// 広告と課金の準備（サーバーの広告設定と課金商品が揃ってから）
+		GameObject root = Singleton<GameManager>.Instance.gameObject;
+		InterstitialManager.SetUp( root ).Init();
+		var items = ( DB.mPaymentShopData ?? new SystemData.PaymentShopData[0] )
+			.Select( _data => new IAPHelper.PurchaseItem( _data.productId, ProductType.Consumable ) ).ToList();
+		IAPHelper.SetUp( root, string.Empty, items );
 
 		yield return Singleton<ResourceManager>.Instance.Init();
 		yield return Singleton<ResourceManager>.Instance.BatchABDownload();

@@ -57,29 +57,45 @@ namespace UnityEngine
 
 		public static Object Load(string path, Type systemTypeInstance)
 		{
-			var type = systemTypeInstance ?? typeof(Object);
-			path = NormalizePath(path);
-			if (path == null) return null;
 			lock (s_lock)
 			{
-				// A component is found on its prefab, which is the asset kept in the cache.
-				if (typeof(Component).IsAssignableFrom(type))
-				{
-					var prefab = (GameObject)LoadCached(path, typeof(GameObject));
-					return prefab == null ? null : prefab.GetComponent(type);
-				}
-				return LoadCached(path, type);
+				return Load(RootPath, s_cache, path, systemTypeInstance);
 			}
 		}
 
-		static Object LoadCached(string path, Type type)
+		/// <summary>Loads `path` below `folder` by the same rules as Load, for the AssetBundleManager stand-in, whose
+		/// bundles are folders laid out like a Resources folder. The asset is not kept in the Resources cache.</summary>
+		internal static Object LoadFromFolder(string folder, string path, Type type)
+		{
+			lock (s_lock)
+			{
+				return Load(folder == null ? null : Path.GetFullPath(folder), new Dictionary<(string, Type), Object>(), path, type);
+			}
+		}
+
+		/// <summary>Loads `path` below `root`, keeping what it reads in `cache`. Called under s_lock.</summary>
+		static Object Load(string root, Dictionary<(string, Type), Object> cache, string path, Type systemTypeInstance)
+		{
+			var type = systemTypeInstance ?? typeof(Object);
+			path = NormalizePath(path);
+			if (path == null) return null;
+			// A component is found on its prefab, which is the asset kept in the cache.
+			if (typeof(Component).IsAssignableFrom(type))
+			{
+				var prefab = (GameObject)LoadCached(root, cache, path, typeof(GameObject));
+				return prefab == null ? null : prefab.GetComponent(type);
+			}
+			return LoadCached(root, cache, path, type);
+		}
+
+		static Object LoadCached(string root, Dictionary<(string, Type), Object> cache, string path, Type type)
 		{
 			var key = (path.ToLowerInvariant(), type);
-			if (s_cache.TryGetValue(key, out var cached) && cached != null) return cached;
+			if (cache.TryGetValue(key, out var cached) && cached != null) return cached;
 			Object asset;
 			try
 			{
-				asset = LoadUncached(path, type);
+				asset = LoadUncached(root, cache, path, type);
 			}
 			catch (Exception e)
 			{
@@ -87,35 +103,35 @@ namespace UnityEngine
 				Debug.LogException(e);
 				asset = null;
 			}
-			if (asset != null) s_cache[key] = asset;
-			else s_cache.Remove(key);
+			if (asset != null) cache[key] = asset;
+			else cache.Remove(key);
 			return asset;
 		}
 
-		static Object LoadUncached(string path, Type type)
+		static Object LoadUncached(string root, Dictionary<(string, Type), Object> cache, string path, Type type)
 		{
 			string name = path.Substring(path.LastIndexOf('/') + 1);
 			if (type == typeof(Object))
 			{
-				var prefabFile = FindFile(path, ".prefab");
-				if (prefabFile != null) return LoadCached(path, typeof(GameObject));
-				return FindTextFile(path) != null ? LoadCached(path, typeof(TextAsset)) : null;
+				var prefabFile = FindFile(root, path, ".prefab");
+				if (prefabFile != null) return LoadCached(root, cache, path, typeof(GameObject));
+				return FindTextFile(root, path) != null ? LoadCached(root, cache, path, typeof(TextAsset)) : null;
 			}
 			if (type == typeof(GameObject))
 			{
-				var file = FindFile(path, ".prefab");
+				var file = FindFile(root, path, ".prefab");
 				return file == null ? null : PrefabBuilder.Build(name, file);
 			}
 			if (type == typeof(TextAsset))
 			{
-				var file = FindTextFile(path);
+				var file = FindTextFile(root, path);
 				if (file == null) return null;
 				return new TextAsset(File.ReadAllBytes(file)) { name = name };
 			}
 			if (typeof(ScriptableObject).IsAssignableFrom(type))
 			{
 				if (type.IsAbstract) return null;
-				var file = FindFile(path, ".json");
+				var file = FindFile(root, path, ".json");
 				if (file == null) return null;
 				// As Unity loads an asset: the fields are read first, then Awake and OnEnable run.
 				var so = (ScriptableObject)Activator.CreateInstance(type, true);
@@ -125,17 +141,17 @@ namespace UnityEngine
 				Lifecycle.Invoke(so, "OnEnable", null);
 				return so;
 			}
-			return Placeholder(path, name, type);
+			return Placeholder(root, cache, path, name, type);
 		}
 
 		/// <summary>Art and sound: a blank object of the asked type, named after the asset.</summary>
-		static Object Placeholder(string path, string name, Type type)
+		static Object Placeholder(string root, Dictionary<(string, Type), Object> cache, string path, string name, Type type)
 		{
-			if (type == typeof(Texture)) return LoadCached(path, typeof(Texture2D));
+			if (type == typeof(Texture)) return LoadCached(root, cache, path, typeof(Texture2D));
 			if (type == typeof(Texture2D)) return new Texture2D(Texture2D.PlaceholderSize, Texture2D.PlaceholderSize) { name = name };
 			if (type == typeof(Sprite))
 			{
-				var texture = (Texture2D)LoadCached(path, typeof(Texture2D));
+				var texture = (Texture2D)LoadCached(root, cache, path, typeof(Texture2D));
 				var sprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), new Vector2(0.5f, 0.5f));
 				sprite.name = name;
 				return sprite;
@@ -170,24 +186,23 @@ namespace UnityEngine
 			return path.Length == 0 ? null : path;
 		}
 
-		static string FindTextFile(string path)
+		static string FindTextFile(string root, string path)
 		{
 			foreach (var ext in s_textExtensions)
 			{
-				var f = FindFile(path, ext);
+				var f = FindFile(root, path, ext);
 				if (f != null) return f;
 			}
-			return FindFile(path, null);
+			return FindFile(root, path, null);
 		}
 
-		/// <summary>The file `path` + `extension` under the root (any extension but .prefab/.meta when `extension`
+		/// <summary>The file `path` + `extension` under `root` (any extension but .prefab/.meta when `extension`
 		/// is null). Unity's Resources paths ignore case, so a name that differs only in case is found too.</summary>
-		static string FindFile(string path, string extension)
+		static string FindFile(string root, string path, string extension)
 		{
-			var root = RootPath;
 			if (root == null || !Directory.Exists(root))
 			{
-				if (!s_warnedNoRoot)
+				if (root == s_root && !s_warnedNoRoot)
 				{
 					s_warnedNoRoot = true;
 					Debug.LogWarning("Resources: no Resources folder (set Resources.RootPath); nothing can be loaded from disk.");

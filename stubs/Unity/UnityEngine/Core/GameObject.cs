@@ -158,7 +158,7 @@ namespace UnityEngine
 		{
 			bool received = false;
 			foreach (var c in m_components.ToArray())
-				if (c is MonoBehaviour) received |= Lifecycle.Invoke(c, methodName, value);
+				if (c is MonoBehaviour) received |= Lifecycle.Invoke(c, methodName, value, true);
 			if (!received && options == SendMessageOptions.RequireReceiver)
 				Debug.LogError("SendMessage " + methodName + " has no receiver!");
 		}

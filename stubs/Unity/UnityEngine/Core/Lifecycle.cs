@@ -25,10 +25,11 @@ namespace UnityEngine
 			});
 		}
 
-		/// <summary>Calls a message with no or one argument; true when the component has it.</summary>
-		internal static bool Invoke(Object c, string name, object arg)
+		/// <summary>Calls a message with no or one argument; true when the component has it. A sent
+		/// message also reaches a receiver that takes the other number of arguments.</summary>
+		internal static bool Invoke(Object c, string name, object arg, bool sent = false)
 		{
-			var m = Find(c.GetType(), name, arg == null ? 0 : 1) ?? (arg != null ? null : Find(c.GetType(), name, 1));
+			var m = Find(c.GetType(), name, arg == null ? 0 : 1) ?? (sent ? Find(c.GetType(), name, arg == null ? 1 : 0) : null);
 			if (m == null) return false;
 			object result;
 			try

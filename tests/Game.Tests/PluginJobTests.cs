@@ -1,0 +1,222 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using UnityEngine;
+using UnityEngine.Purchasing;
+using Xunit;
+
+/// <summary>The game's own code that calls the SDKs (issue 7): billing, ads, share, save data, asset bundles.</summary>
+public class PluginJobTests
+{
+	const string PRODUCT_ID = "jp.standin.gudetama.goldegg10";
+
+	#region billing
+	/// <summary>Sets up IAPHelper as the shop would and pumps frames until the store is ready.</summary>
+	static void SetUpStore()
+	{
+		Engine.Reset();
+		var items = new List<IAPHelper.PurchaseItem> { new IAPHelper.PurchaseItem(PRODUCT_ID, ProductType.Consumable) };
+		Assert.NotNull(IAPHelper.SetUp(new GameObject("shop"), null, items));
+		Assert.True(Engine.RunUntil(IAPHelper.IsReady, 10));
+	}
+
+	[Fact]
+	public void PurchaseThroughIAPHelperAnswersUnpaidAndGrantsNothing()
+	{
+		SetUpStore();
+		Product granted = null;
+		PurchaseFailureReason? failed = null;
+
+		Assert.True(IAPHelper.Purchase(PRODUCT_ID, p => granted = p, (p, r) => failed = r, (p, r) => failed = r));
+		Assert.True(Engine.RunUntil(() => failed != null, 10));
+
+		Assert.Equal(PurchaseFailureReason.PaymentDeclined, failed);
+		Assert.Null(granted);
+		Assert.True(IAPHelper.IsReady());
+	}
+
+	[Fact]
+	public void PurchaseThroughIAPHelperSucceedsWithAReceiptWhenTheTestStorePays()
+	{
+		SetUpStore();
+		Product granted = null;
+		UnityPurchasing.TestStorePays = true;
+		try
+		{
+			Assert.True(IAPHelper.Purchase(PRODUCT_ID, p => granted = p, null, null));
+			Assert.True(Engine.RunUntil(() => granted != null, 10));
+		}
+		finally
+		{
+			UnityPurchasing.TestStorePays = false;
+		}
+
+		Assert.Equal(PRODUCT_ID, granted.definition.id);
+		Assert.True(granted.hasReceipt);
+		Assert.False(string.IsNullOrEmpty(granted.receipt));
+		Assert.True(IAPHelper.IsReady());
+	}
+
+	[Fact]
+	public void IAPHelperRefusesAPurchaseBeforeSetUpWhileOneIsPendingAndForAnUnknownProduct()
+	{
+		Engine.Reset();
+		Assert.False(IAPHelper.Purchase(PRODUCT_ID, null, null, null));
+
+		SetUpStore();
+		Assert.False(IAPHelper.Purchase("no.such.product", null, null, null));
+		Assert.True(IAPHelper.Purchase(PRODUCT_ID, null, null, null));
+		Assert.False(IAPHelper.IsReady());
+		Assert.False(IAPHelper.Purchase(PRODUCT_ID, null, null, null));
+		Assert.True(Engine.RunUntil(IAPHelper.IsReady, 10));
+	}
+	#endregion
+
+	#region ads and share
+	[Fact]
+	public void MovieAdChosenByTheServersRatesReportsFinishedUnskipped()
+	{
+		using (var host = new GameHost())
+		{
+			host.Server.State.Seed.ad_setting.movie_rate_nend = 1;
+			host.Server.State.Seed.data_version++;	// a new version, so that a client holding older settings takes these
+			host.Start();
+			Assert.True(host.RunUntilScene(SceneManager.eScene.Title, 1000));
+			bool? skipped = null;
+
+			// The first call starts loading the ad; a later one plays it.
+			Assert.True(Engine.RunUntil(() => AdMovieSelector.Play(AdMovieSelector.eZone.TestMovie, s => skipped = s), 10));
+			Assert.True(Engine.RunUntil(() => skipped != null, 10));
+
+			Assert.False(skipped.Value);
+		}
+	}
+
+	[Fact]
+	public void MovieAdDoesNotPlayWhenTheServerGivesNoNetworkARate()
+	{
+		using (var host = new GameHost().Start())
+		{
+			Assert.True(host.RunUntilScene(SceneManager.eScene.Title, 1000));
+			bool finished = false;
+
+			Assert.False(AdMovieSelector.Play(AdMovieSelector.eZone.TestMovie, s => finished = true));
+			for (int i = 0; i < 5; i++) Engine.Frame();
+
+			Assert.False(finished);
+		}
+	}
+
+	[Fact]
+	public void SharePopupHandsTheJobTextAndCaptureToTheShareSheet()
+	{
+		using (var host = new GameHost().Start())
+		{
+			Assert.True(host.RunUntilScene(SceneManager.eScene.Title, 1000));
+			var popup = new GameObject("share").AddComponent<Popup_SNSShare>();
+			popup.Load(Popup_SNSShare.eSharetype.Job, "capture.png", null, null);
+			int before = SocialConnector.SocialConnector.Shared.Count;
+
+			popup.OnPressShare();
+			Assert.True(Engine.RunUntil(() => SocialConnector.SocialConnector.Shared.Count > before, 100));
+
+			var shared = SocialConnector.SocialConnector.Shared[before];
+			Assert.Equal(StaticTextLoader.GetCommonText("SnsShare_JobGet"), shared.Text);
+			Assert.Equal("capture.png", shared.ImagePath);
+		}
+	}
+	#endregion
+
+	#region save data
+	[Fact]
+	public void SaveDataHanderReadsBackASaveObjectItWroteThroughMiniJson()
+	{
+		Engine.Reset();
+		SaveDataManager.Init();
+		var handler = new SaveDataHander();
+		var setting = new SaveData.SaveSettingData
+		{
+			BgmMasterVolume = 0.25f,
+			lastInterstitialTime = 1234567890.5,
+			DeckData = new UserData.DeckData { jobId = 3, unitIds = new[] { 1001, 1004 } },
+			JobSortType = GameClass.eJobType.Magic,
+			isHighPower = true,
+		};
+
+		handler.Write(SaveDataHander.eDataType.SETTING_DATA, setting);
+		var read = handler.Read<SaveData.SaveSettingData>(SaveDataHander.eDataType.SETTING_DATA);
+		SaveDataManager.WriteSettingData();	// puts back the settings the data folder held
+
+		Assert.Equal(0.25f, read.BgmMasterVolume);
+		Assert.Equal(1234567890.5, read.lastInterstitialTime);
+		Assert.Equal(3, read.DeckData.jobId);
+		Assert.Equal(new[] { 1001, 1004 }, read.DeckData.unitIds);
+		Assert.Equal(GameClass.eJobType.Magic, read.JobSortType);
+		Assert.True(read.isHighPower);
+	}
+	#endregion
+
+	#region asset bundles
+	const string TEXT_BUNDLE = "ab_game_data/text_datas";
+
+	/// <summary>A folder laid out as the download URL's bundles: the master data tables, with job 1 renamed.</summary>
+	static string MakeBundleFolder(string jobName)
+	{
+		string root = Path.Combine(Path.GetTempPath(), "gudetama-bundles-" + Guid.NewGuid().ToString("N"));
+		string bundle = Path.Combine(root, TEXT_BUNDLE);
+		Directory.CreateDirectory(bundle);
+		foreach (string file in Directory.GetFiles(Path.Combine(Resources.RootPath, TEXT_BUNDLE)))
+			File.Copy(file, Path.Combine(bundle, Path.GetFileName(file)));
+		string jobs = Path.Combine(bundle, "s_job_text.json");
+		File.WriteAllText(jobs, File.ReadAllText(jobs).Replace("\"ゆうしゃ\"", "\"" + jobName + "\""));
+		return root;
+	}
+
+	/// <summary>Boots with the server naming `url` as the bundles' download URL.</summary>
+	static GameHost BootWithBundleUrl(string url)
+	{
+		var host = new GameHost();
+		host.Server.State.Seed.ab_dl_url = url;
+		return host.Start();
+	}
+
+	[Fact]
+	public void BootLoadsMasterDataFromTheBundleFolderTheServerNames()
+	{
+		string folder = MakeBundleFolder("バンドルゆうしゃ");
+		try
+		{
+			using (var host = BootWithBundleUrl(new Uri(folder).AbsoluteUri))
+			{
+				Assert.True(host.RunUntilScene(SceneManager.eScene.Title, 1000));
+
+				Assert.Equal("バンドルゆうしゃ", StaticTextLoader.GetJobText(1).name);
+				Assert.Empty(Singleton<ResourceManager>.Instance.GetNeedBatchDlList());
+			}
+		}
+		finally
+		{
+			DB.mAbDlUrl = string.Empty;
+			AssetBundles.AssetBundleManager.UnloadAssetBundle(TEXT_BUNDLE);
+			Directory.Delete(folder, true);
+		}
+	}
+
+	[Fact]
+	public void BootStopsBeforeTheTitleWhenTheBundleFolderIsMissing()
+	{
+		string missing = Path.Combine(Path.GetTempPath(), "gudetama-no-bundles-" + Guid.NewGuid().ToString("N"));
+		try
+		{
+			using (var host = BootWithBundleUrl(missing))
+			{
+				Assert.False(host.RunUntilScene(SceneManager.eScene.Title, 300));
+			}
+		}
+		finally
+		{
+			DB.mAbDlUrl = string.Empty;
+		}
+	}
+	#endregion
+}
