@@ -69,6 +69,7 @@ namespace UnityEngine
 			s_destroys.Clear();
 			s_invokes.Clear();
 			Time.Reset();
+			Input.Reset();
 		}
 
 		static void RunCoroutines(bool endOfFrame)

@@ -50,5 +50,12 @@ namespace UnityEngine
 		{
 			s_keyDownFrame[key] = Time.frameCount + 1;
 		}
+
+		/// <summary>No touches and no keys down (a fresh start).</summary>
+		internal static void Reset()
+		{
+			SetTouches();
+			s_keyDownFrame.Clear();
+		}
 	}
 }
