@@ -1354,7 +1354,7 @@ public class BattleManager : MonoBehaviour
     {
         if (!m_player_attack_view)
             return;
-        var view = m_player_attack_view.GetComponentInChildren<PlayerAttackView>();
+        var view = m_player_attack_view.GetComponentInChildren<PlayerAttackView>(true);
         view.ChangeBodyByJobType(_type);
         view.SetViewerPosition(m_ui_camera.transform.position); // ユニットのタップエフェクトの向きがおかしくなるのでカメラのポジションを入れておく
     }

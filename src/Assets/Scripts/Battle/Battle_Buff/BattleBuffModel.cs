@@ -235,6 +235,7 @@ public class BattleBuffModel
         {
             NullCheckUtil.Execute_Action(onCloseBuff, _item.key, _item.battleBuffData);
         }
+        m_tasks.Clear();
 
         UpdateParamResultAll();
 

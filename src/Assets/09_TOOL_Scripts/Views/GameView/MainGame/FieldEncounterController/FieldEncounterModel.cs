@@ -129,7 +129,7 @@ public class FieldEncounterModel
 			from _item in m_encounterList.Select((_item, _index) => new {value = _item, index = _index})
 
 			where _item.value.step == m_cellCount &&
-				!IsClearedIndexStageEnemy(_item.index, stageEnemyArray)
+				!IsClearedIndexStageEnemy(_item.value.originalIndex, stageEnemyArray)
 
 			select _item;
 
