@@ -1,7 +1,10 @@
 // Stand-in for Unity's prefab assets: builds a prefab GameObject (an asset, outside the scene) from a
 // `.prefab` text file that names the root's component types, one to a line, and fills every empty
 // serialized reference: a Component gets a child carrying it, a GameObject an empty child, a
-// [Serializable] class a new instance, arrays and lists are empty.
+// [Serializable] class a new instance, arrays and lists are empty. A line `path/to/child: TypeA, TypeB`
+// gives the child at that path (children named after the fields they fill, or new ones) those
+// components too, for what a prefab holds beyond its fields: a list's cell controller beside its
+// scroll, buttons found by name; a new child named after an empty field of its parent fills it.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -25,16 +28,27 @@ namespace UnityEngine
 		internal static GameObject Build(string name, string file)
 		{
 			var types = new List<Type>();
+			var children = new List<KeyValuePair<string, List<Type>>>();
 			int lineNo = 0;
 			foreach (var raw in File.ReadAllLines(file))
 			{
 				lineNo++;
 				var line = raw.Trim();
 				if (line.Length == 0 || line.StartsWith("#") || line.StartsWith("//")) continue;
+				int colon = line.IndexOf(':');
+				if (colon >= 0)
+				{
+					var childTypes = new List<Type>();
+					foreach (var typeName in line.Substring(colon + 1).Split(',').Select(n => n.Trim()).Where(n => n.Length > 0))
+					{
+						var ct = FindType(typeName);
+						if (CheckType(ct, typeName, file, lineNo)) childTypes.Add(ct);
+					}
+					children.Add(new KeyValuePair<string, List<Type>>(line.Substring(0, colon).Trim().Trim('/'), childTypes));
+					continue;
+				}
 				var t = FindType(line);
-				if (t == null) { Debug.LogError("Prefab " + file + ":" + lineNo + ": no component type named " + line); continue; }
-				if (!typeof(Component).IsAssignableFrom(t) || t.IsAbstract) { Debug.LogError("Prefab " + file + ":" + lineNo + ": " + line + " is not a component that can be added"); continue; }
-				types.Add(t);
+				if (CheckType(t, line, file, lineNo)) types.Add(t);
 			}
 			var state = new State();
 			bool rect = types.Any(t => typeof(RectTransform).IsAssignableFrom(t));
@@ -43,8 +57,49 @@ namespace UnityEngine
 			foreach (var t in types)
 				if (!typeof(Transform).IsAssignableFrom(t)) root.AddComponent(t);
 			Fill(root, types.Where(t => !typeof(Transform).IsAssignableFrom(t)).ToList(), 0, state);
+			foreach (var child in children)
+				AddToChild(root, child.Key, child.Value, state);
 			if (state.truncated) Debug.LogWarning("Prefab " + name + ": stopped filling references after " + MaxObjects + " objects");
 			return root;
+		}
+
+		static bool CheckType(Type t, string name, string file, int lineNo)
+		{
+			if (t == null) { Debug.LogError("Prefab " + file + ":" + lineNo + ": no component type named " + name); return false; }
+			if (!typeof(Component).IsAssignableFrom(t) || t.IsAbstract) { Debug.LogError("Prefab " + file + ":" + lineNo + ": " + name + " is not a component that can be added"); return false; }
+			return true;
+		}
+
+		/// <summary>Finds (or makes) the child at `path` below `root` and adds the components it lacks, filling their references.</summary>
+		static void AddToChild(GameObject root, string path, List<Type> types, State state)
+		{
+			var go = root;
+			int depth = 0;
+			foreach (var part in path.Split('/'))
+			{
+				var next = go.transform.Find(part);
+				go = next != null ? next.gameObject : NewChild(go, part, false);
+				if (next == null) state.count++;
+				depth++;
+			}
+			var added = new List<Type>();
+			foreach (var t in types)
+			{
+				if (typeof(Transform).IsAssignableFrom(t) || go.GetComponent(t) != null) continue;
+				go.AddComponent(t);
+				added.Add(t);
+			}
+			Fill(go, added, depth, state);
+			// A new child named after an empty field of its parent fills it, as the children the fields make do.
+			var parent = go.transform.parent == null ? null : go.transform.parent.gameObject;
+			if (parent == null) return;
+			foreach (var c in parent.GetComponents(typeof(Component)))
+				foreach (var f in UnitySerialization.Fields(c.GetType()))
+				{
+					if (f.Name != go.name || s_engineBases.Contains(f.DeclaringType) || f.GetValue(c) != null) continue;
+					if (f.FieldType == typeof(GameObject)) f.SetValue(c, go);
+					else if (typeof(Component).IsAssignableFrom(f.FieldType) && go.GetComponent(f.FieldType) != null) f.SetValue(c, go.GetComponent(f.FieldType));
+				}
 		}
 
 		sealed class State

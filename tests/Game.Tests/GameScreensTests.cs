@@ -1,0 +1,183 @@
+using System;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using Xunit;
+
+/// <summary>The game's screens reached from the start as a player reaches them: the opening, the stage
+/// select inside Home, stage 1's field (talk, battle, box) and the boss event.</summary>
+public class GameScreensTests
+{
+	/// <summary>A private field of a screen's object, as the prefab wires it.</summary>
+	static T Get<T>(object _owner, string _name)
+	{
+		for (var t = _owner.GetType(); t != null; t = t.BaseType)
+		{
+			var f = t.GetField(_name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
+			if (f != null) return (T)f.GetValue(_owner);
+		}
+		throw new MissingFieldException(_owner.GetType().Name, _name);
+	}
+
+	static GameHost StartAt(SceneManager.eScene _scene)
+	{
+		var host = new GameHost().Start();
+		Assert.True(host.RunUntilScene(SceneManager.eScene.Title, 1000));
+		Singleton<SceneManager>.Instance.ChangeScene(_scene);
+		Assert.True(host.RunUntilScene(_scene, 3000));
+		return host;
+	}
+
+	/// <summary>The popup on top once it is open and takes input, or null.</summary>
+	static PopupBase OpenPopup()
+	{
+		var que = PopupManager.Instance.GetCurrent();
+		return que != null && que.GetIsEnableUpdate() ? que.GetPopup() : null;
+	}
+
+	[Fact]
+	public void TheOpeningPagesThroughToTheCastleTalkAndThenGoesHome()
+	{
+		using (var host = StartAt(SceneManager.eScene.Opening))
+		{
+			var opening = UnityEngine.Object.FindObjectOfType<OpeningController>();
+			for (int page = 0; page < 6; page++)
+			{
+				Assert.True(Engine.RunUntil(() => Get<object>(opening, "m_eState").ToString() == "PageWait", 100));
+				opening.OnPressNext();
+			}
+			// the castle: one talk line a tap once it is written out, then the fade to Home
+			Assert.True(Engine.RunUntil(() => { opening.OnPressSerifNext(); return GameHost.CurrentScene == SceneManager.eScene.Home; }, 3000));
+			Assert.Equal(StaticTextLoader.GetOpeningSerifTexts().Count, Get<int>(opening, "m_SerifIndex"));
+		}
+	}
+
+	/// <summary>Stage 1 started from the stage select, played by pressing what a player presses.</summary>
+	sealed class StageOne : IDisposable
+	{
+		public readonly GameHost Host;
+		public FieldManager Field;
+		public BattleManager Battle;
+		public FieldEventTriggerRunner Triggers;
+		public bool StageSelectShown;
+		bool m_walking;
+
+		public StageOne()
+		{
+			// DB outlives an earlier start in this process: a stage begun there would send the adventure button straight to it
+			DB.mUserStageProgress = null;
+			Host = StartAt(SceneManager.eScene.Home);
+			var home = UnityEngine.Object.FindObjectOfType<HomeController>();
+			UnityEngine.Object.FindObjectOfType<HomeUI>().OnPressAdventure();
+			var stageSelect = Get<StageSelect>(home, "m_stageSelect");
+			StageSelectShown = stageSelect.gameObject.activeInHierarchy;
+			var ui = Get<StageSelectUI>(stageSelect, "m_stageSelectUi");
+			ui.OnSelectChapter(1, 1, 1);
+			ui.OnSelectStage(1, 1, 1, 1);
+			Assert.True(Engine.RunUntil(() => OpenPopup() is Popup_StageStart_Confirmation, 600));
+			Get<CustomUButton>(OpenPopup(), "m_okButton").onClick.Invoke();
+			Assert.True(Host.RunUntilScene(SceneManager.eScene.MainGame, 3000));
+
+			var scene = UnityEngine.Object.FindObjectOfType<Scene_MainGame>();
+			Field = Get<FieldManager>(scene, "fieldManager");
+			Battle = Get<BattleManager>(scene, "battleManager");
+			Triggers = Get<FieldEventTriggerRunner>(Field, "m_triggerRunner");
+		}
+
+		/// <summary>Frames until the condition holds, playing on: closing popups, tapping through talk,
+		/// holding the walk button on the field and tapping attack in battle.</summary>
+		public bool PlayUntil(Func<bool> _condition, int _max)
+		{
+			for (int i = 0; i < _max; i++)
+			{
+				if (_condition()) return true;
+				Engine.Frame();
+				if (i % 15 != 0) continue;
+				var popup = OpenPopup();
+				if (popup != null)
+				{
+					Walk(false);
+					popup.GetType().GetMethod(popup is Popup_MultipleImage ? "OnPressClose" : "OnPressOk").Invoke(popup, null);
+				}
+				else if (Triggers.activeTrigger != null)
+				{
+					Walk(false);
+					Get<AdventureFieldEventRunner>(Field, "fieldEventRunner").OnUITap();
+				}
+				else if (Battle.gameObject.activeInHierarchy)
+				{
+					Get<BattleUI>(Battle, "m_battleUI").OnClickAttack();
+				}
+				else if (Field.gameObject.activeInHierarchy && !Field.isDisableTouch)
+				{
+					Walk(true);
+				}
+			}
+			return _condition();
+		}
+
+		void Walk(bool _on)
+		{
+			if (_on == m_walking) return;
+			m_walking = _on;
+			if (!_on)
+			{
+				Input.SetTouches();
+				Field.OnWalkButtonUp();
+				return;
+			}
+			Input.SetTouches(new Touch { fingerId = 0, position = new Vector2(100, 100), phase = TouchPhase.Began });
+			Engine.Frame();
+			Input.SetTouches(new Touch { fingerId = 0, position = new Vector2(100, 100), phase = TouchPhase.Stationary });
+			Field.OnWalkButtonDown();
+		}
+
+		public void Dispose() { Host.Dispose(); }
+	}
+
+	[Fact]
+	public void StageOneChosenInTheStageSelectBeginsOnTheServerAndItsWalkMeetsTheTalkABattleAndTheBox()
+	{
+		using (var stage = new StageOne())
+		{
+			Assert.True(stage.StageSelectShown);
+			Assert.Equal(1, stage.Host.Server.State.Progress.StageId);
+			Assert.Equal(1, DB.mUserStageProgress.stageId);
+			// tiles/1: 22 road cells from the start to the goal
+			Assert.Equal(22, Get<int>(stage.Field, "m_maxLoadCount"));
+			int tickets = stage.Host.Server.State.ItemAmount(5);
+
+			Assert.True(stage.PlayUntil(() => stage.Triggers.activeTrigger != null, 600));
+			Assert.Equal(1, stage.Triggers.activeTrigger.triggerID);
+
+			Assert.True(stage.PlayUntil(() => stage.Battle.gameObject.activeInHierarchy, 600));
+			Assert.Equal(1, stage.Battle.GetEnemyParam().enemyId);
+
+			// the party's taps find no body to hit here, so the enemy sulks and runs; the walk goes on to the box
+			Assert.True(stage.PlayUntil(() => stage.Triggers.activeTrigger != null && stage.Triggers.activeTrigger.triggerID == 2, 4000));
+			Assert.Equal(GameClass.eEnemyStateType.EnemyEscape, DB.mUserStageProgress.enemyData[0].enemyState);
+			Assert.True(stage.PlayUntil(() => stage.Host.Server.State.ItemAmount(5) == tickets + 1, 600));
+			Assert.False(DB.GetStageBox(301).isCanOpen);
+		}
+	}
+
+	[Fact]
+	public void TheEventButtonOpensTheBossEventWithTheServersStagesAndItsBackButtonGoesHome()
+	{
+		using (var host = StartAt(SceneManager.eScene.Home))
+		{
+			UnityEngine.Object.FindObjectOfType<HomeUI>().OnPressEvent();
+			Assert.True(host.RunUntilScene(SceneManager.eScene.EventBoss, 3000));
+			Assert.Equal(new[] { 1, 2 }, DB.mBossEventStage.Select(_stage => _stage.bossEventId));
+
+			var controller = UnityEngine.Object.FindObjectOfType<BossEventController>();
+			controller.OnPressChallenge();
+			Assert.True(Engine.RunUntil(() => OpenPopup() is Popup_BossEventsLevelSelect, 600));
+			((Popup_BossEventsLevelSelect)OpenPopup()).OnPressClose();
+			Assert.True(Engine.RunUntil(() => PopupManager.Instance.GetCurrent() == null, 600));
+
+			controller.OnPressBackBtn();
+			Assert.True(host.RunUntilScene(SceneManager.eScene.Home, 3000));
+		}
+	}
+}

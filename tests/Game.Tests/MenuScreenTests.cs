@@ -1,0 +1,68 @@
+using System;
+using GameServerStandIn;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The menu screens as the player reaches them: from the title, SceneManager loads the scene's prefab,
+/// the scene loads its controller's prefab and runs Load and Init through to the fade-in.
+/// </summary>
+public class MenuScreenTests
+{
+	const int FRAMES = 1000;
+
+	static GameHost GoTo(SceneManager.eScene _scene, Action<GameServer> _beforeStart = null)
+	{
+		var host = new GameHost();
+		if (_beforeStart != null) _beforeStart(host.Server);
+		host.Start();
+		Assert.True(host.RunUntilScene(SceneManager.eScene.Title, FRAMES));
+		Singleton<SceneManager>.Instance.ChangeScene(_scene);
+		Assert.True(host.RunUntilScene(_scene, FRAMES));
+		return host;
+	}
+
+	[Theory]
+	[InlineData(SceneManager.eScene.Home, typeof(HomeController))]
+	[InlineData(SceneManager.eScene.Gacha, typeof(GachaController))]
+	[InlineData(SceneManager.eScene.Item, typeof(ItemController))]
+	[InlineData(SceneManager.eScene.Book, typeof(BookContoroller))]
+	[InlineData(SceneManager.eScene.Shop, typeof(ShopController))]
+	[InlineData(SceneManager.eScene.Settings, typeof(SettingContoroller))]
+	public void EachMenuScreenIsReachedFromTheTitleWithItsController(SceneManager.eScene _scene, Type _controller)
+	{
+		using (GoTo(_scene))
+		{
+			var controller = (Component)UnityEngine.Object.FindObjectOfType(_controller);
+			Assert.NotNull(controller);
+			Assert.True(controller.gameObject.activeInHierarchy);
+			Assert.Equal(_scene.ToString(), controller.GetComponentInParent<SceneBase>().name.Replace("(Clone)", ""));
+		}
+	}
+
+	[Fact]
+	public void ADrawOnTheGachaScreenSpendsTheEggsAndShowsTheJobDrawn()
+	{
+		// DB outlives the host, unlike in a new process: no items left by an earlier test (a ticket would be
+		// drawn with first), and only the job the player holds, so that a new job doesn't show in a later boot
+		DB.mUserItem = null;
+		using (var host = GoTo(SceneManager.eScene.Gacha, _server => _server.State.Seed.gachas[0].pool.RemoveAll(x => !(x.type == AssetType.Job && _server.State.Jobs.ContainsKey(x.id)))))
+		{
+			// the daily movie offer opens first on the day's first visit: leave it
+			if (Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType<Popup_LuckyChance>() != null, 60))
+				UnityEngine.Object.FindObjectOfType<Popup_LuckyChance>().OnPressCancel();
+			Assert.True(Engine.RunUntil(() => PopupManager.Instance.GetCurrent() == null, FRAMES));
+			int eggs = host.Server.State.GoldEggSum;
+			var gacha = UnityEngine.Object.FindObjectOfType<GachaController>();
+
+			gacha.OnPressDrawSingle();
+			// the draw's answer is in when the chickens make way for the effect: the player taps that
+			Assert.True(Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType<GachaChikinsObj>() == null, FRAMES));
+			gacha.OnPressGachaEffectTap();
+
+			Assert.True(Engine.RunUntil(() => PopupManager.Instance.GetCurrent() != null && PopupManager.Instance.GetCurrent().GetState() == PopupQue.eState.Running, FRAMES));
+			Assert.Equal(eggs - host.Server.State.Seed.gachas[0].single_price, host.Server.State.GoldEggSum);
+			Assert.IsType<Popup_JobGet>(PopupManager.Instance.GetCurrent().GetPopup());
+		}
+	}
+}
