@@ -17,4 +17,38 @@ public class StartTests
 			Assert.NotNull(Object.FindObjectOfType<Scene_Title>());
 		}
 	}
+
+	static T RunningPopup<T>() where T : PopupBase
+	{
+		Assert.True(Engine.RunUntil(() => PopupManager.Instance.GetCurrent() != null && PopupManager.Instance.GetCurrent().GetPopup() is T
+			&& PopupManager.Instance.GetCurrent().GetState() == PopupQue.eState.Running, 300));
+		return (T)PopupManager.Instance.GetCurrent().GetPopup();
+	}
+
+	[Fact]
+	public void ANewPlayerAgreesNamesThemselvesAndGoesOnToTheOpening()
+	{
+		using (var host = new GameHost().Start())
+		{
+			Assert.True(host.RunUntilScene(SceneManager.eScene.Title, 1000));
+			Object.FindObjectOfType<Scene_Title>().OnPressStart();
+			RunningPopup<Popup_Agreement>().OnPressClose();
+
+			var naming = RunningPopup<Popup_Input_Name>();
+			var input = naming.GetComponentInChildren<TMPro.TMP_InputField>(true);
+			input.text = "name";
+			naming.OnPressNameRequest();
+			RunningPopup<Popup_Common>();
+			Assert.Equal("", host.Server.State.NickName);
+
+			PopupManager.Instance.Close(PopupManager.Instance.GetCurrent());
+			Assert.True(Engine.RunUntil(() => PopupManager.Instance.GetCurrent().GetPopup() is Popup_Input_Name, 300));
+			input.text = "ぐでたま";
+			naming.OnPressNameRequest();
+
+			Assert.True(host.RunUntilScene(SceneManager.eScene.Opening, 1000));
+			Assert.Equal("ぐでたま", host.Server.State.NickName);
+			Assert.Equal("ぐでたま", DB.mUser.nickName);
+		}
+	}
 }
