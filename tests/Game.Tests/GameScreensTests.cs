@@ -153,7 +153,7 @@ public class GameScreensTests
 			Assert.True(stage.PlayUntil(() => stage.Battle.gameObject.activeInHierarchy, 600));
 			Assert.Equal(1, stage.Battle.GetEnemyParam().enemyId);
 
-			// the party's taps find no body to hit here, so the enemy sulks and runs; the walk goes on to the box
+			// the party's taps land beside the enemy's body, so the enemy sulks and runs; the walk goes on to the box
 			Assert.True(stage.PlayUntil(() => stage.Triggers.activeTrigger != null && stage.Triggers.activeTrigger.triggerID == 2, 4000));
 			Assert.Equal(GameClass.eEnemyStateType.EnemyEscape, DB.mUserStageProgress.enemyData[0].enemyState);
 			Assert.True(stage.PlayUntil(() => stage.Host.Server.State.ItemAmount(5) == tickets + 1, 600));

@@ -5,6 +5,10 @@
 // gives the child at that path (children named after the fields they fill, or new ones) those
 // components too, for what a prefab holds beyond its fields: a list's cell controller beside its
 // scroll, buttons found by name; a new child named after an empty field of its parent fills it.
+// A line `path/to/child: Type.member = value` (no path for the root) sets what the prefab holds in a
+// serialized member of that child's component, after the children are made: a number, a bool, an
+// enum's name, `x, y[, z]` for a vector, text, or `@path/to/child` for that child's object or its
+// component of the member's type; `member` may go into lists and [Serializable] classes (`list[0].field`).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -29,12 +33,14 @@ namespace UnityEngine
 		{
 			var types = new List<Type>();
 			var children = new List<KeyValuePair<string, List<Type>>>();
+			var values = new List<KeyValuePair<int, string>>();
 			int lineNo = 0;
 			foreach (var raw in File.ReadAllLines(file))
 			{
 				lineNo++;
 				var line = raw.Trim();
 				if (line.Length == 0 || line.StartsWith("#") || line.StartsWith("//")) continue;
+				if (line.Contains('=')) { values.Add(new KeyValuePair<int, string>(lineNo, line)); continue; }
 				int colon = line.IndexOf(':');
 				if (colon >= 0)
 				{
@@ -59,6 +65,8 @@ namespace UnityEngine
 			Fill(root, types.Where(t => !typeof(Transform).IsAssignableFrom(t)).ToList(), 0, state);
 			foreach (var child in children)
 				AddToChild(root, child.Key, child.Value, state);
+			foreach (var value in values)
+				SetValue(root, value.Value, file, value.Key);
 			if (state.truncated) Debug.LogWarning("Prefab " + name + ": stopped filling references after " + MaxObjects + " objects");
 			return root;
 		}
@@ -100,6 +108,86 @@ namespace UnityEngine
 					if (f.FieldType == typeof(GameObject)) f.SetValue(c, go);
 					else if (typeof(Component).IsAssignableFrom(f.FieldType) && go.GetComponent(f.FieldType) != null) f.SetValue(c, go.GetComponent(f.FieldType));
 				}
+		}
+
+		/// <summary>A line `path: Type.member = value`: sets the member of the child's component.</summary>
+		static void SetValue(GameObject root, string line, string file, int lineNo)
+		{
+			int eq = line.IndexOf('=');
+			var left = line.Substring(0, eq).Trim();
+			var text = line.Substring(eq + 1).Trim();
+			int colon = left.IndexOf(':');
+			var path = colon < 0 ? "" : left.Substring(0, colon).Trim().Trim('/');
+			var parts = left.Substring(colon + 1).Trim().Split('.');
+			string where = "Prefab " + file + ":" + lineNo + ": ";
+			var owner = path.Length == 0 ? root.transform : root.transform.Find(path);
+			var type = parts.Length < 2 ? null : FindType(parts[0].Trim());
+			object target = owner == null || type == null ? null : owner.gameObject.GetComponent(type);
+			if (target == null) { Debug.LogError(where + "no component " + parts[0] + " at " + path); return; }
+			for (int i = 1; i < parts.Length; i++)
+			{
+				var name = parts[i].Trim();
+				int index = -1;
+				int bracket = name.IndexOf('[');
+				if (bracket >= 0)
+				{
+					index = int.Parse(name.Substring(bracket + 1, name.IndexOf(']') - bracket - 1));
+					name = name.Substring(0, bracket);
+				}
+				var f = UnitySerialization.Fields(target.GetType()).FirstOrDefault(x => x.Name == name);
+				if (f == null) { Debug.LogError(where + target.GetType().Name + " has no serialized member " + name); return; }
+				var ft = f.FieldType;
+				bool last = i == parts.Length - 1;
+				if (index < 0)
+				{
+					if (last) { SetMember(root, ft, text, where, v => f.SetValue(target, v)); return; }
+					var inner = f.GetValue(target);
+					if (inner == null) f.SetValue(target, inner = UnitySerialization.NewInstance(ft));
+					target = inner;
+					continue;
+				}
+				// an element of a list or an array, which grows to hold it
+				var et = ft.IsArray ? ft.GetElementType() : ft.GetGenericArguments()[0];
+				var list = (System.Collections.IList)f.GetValue(target);
+				if (ft.IsArray)
+				{
+					var arr = Array.CreateInstance(et, Math.Max(index + 1, list == null ? 0 : list.Count));
+					if (list != null) ((Array)list).CopyTo(arr, 0);
+					f.SetValue(target, list = arr);
+				}
+				else
+				{
+					if (list == null) f.SetValue(target, list = (System.Collections.IList)Activator.CreateInstance(ft));
+					while (list.Count <= index) list.Add(et.IsValueType ? Activator.CreateInstance(et) : null);
+				}
+				if (last) { SetMember(root, et, text, where, v => list[index] = v); return; }
+				if (list[index] == null) list[index] = UnitySerialization.NewInstance(et);
+				target = list[index];
+			}
+		}
+
+		/// <summary>The value written for a member of type `type`, handed to `set`.</summary>
+		static void SetMember(GameObject root, Type type, string text, string where, Action<object> set)
+		{
+			if (text.StartsWith("@"))
+			{
+				var t = root.transform.Find(text.Substring(1).Trim().Trim('/'));
+				object r = t == null ? null : type == typeof(GameObject) ? (object)t.gameObject : t.gameObject.GetComponent(type);
+				if (r == null) { Debug.LogError(where + "no " + type.Name + " at " + text); return; }
+				set(r);
+				return;
+			}
+			var inv = System.Globalization.CultureInfo.InvariantCulture;
+			if (type == typeof(string)) set(text);
+			else if (type == typeof(bool)) set(bool.Parse(text));
+			else if (type.IsEnum) set(Enum.Parse(type, text));
+			else if (type == typeof(Vector2) || type == typeof(Vector3))
+			{
+				var n = text.Split(',').Select(x => float.Parse(x.Trim(), inv)).ToArray();
+				set(type == typeof(Vector2) ? (object)new Vector2(n[0], n[1]) : new Vector3(n[0], n[1], n.Length > 2 ? n[2] : 0f));
+			}
+			else if (type.IsPrimitive) set(Convert.ChangeType(double.Parse(text, inv), type, inv));
+			else Debug.LogError(where + "no value of type " + type.Name + " can be written");
 		}
 
 		sealed class State

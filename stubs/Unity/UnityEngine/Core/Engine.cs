@@ -1,5 +1,6 @@
 // Stand-in for Unity's player loop: the start (or a test) calls Engine.Frame() and one frame runs:
-// Start, Update, Invoke, coroutines, LateUpdate, end-of-frame coroutines, then the due Destroys.
+// Start, the 2D contact step (Physics2D's trigger and collision messages), Update, Invoke,
+// coroutines, LateUpdate, end-of-frame coroutines, then the due Destroys.
 // Time advances by a fixed step each frame.
 using System;
 using System.Collections.Generic;
@@ -31,6 +32,7 @@ namespace UnityEngine
 				mb.m_started = true;
 				Lifecycle.Invoke(mb, "Start", null);
 			});
+			Physics2D.Step();
 			ForEachBehaviour(scene, mb => { if (mb.m_started) Lifecycle.Invoke(mb, "Update", null); });
 			foreach (var inv in s_invokes.Where(i => i.at <= Time.time).ToArray())
 			{
@@ -68,6 +70,7 @@ namespace UnityEngine
 			s_coroutines.Clear();
 			s_destroys.Clear();
 			s_invokes.Clear();
+			Physics2D.ResetContacts();
 			Time.Reset();
 			Input.Reset();
 		}
