@@ -32,12 +32,6 @@ namespace UnityEngine.UI
 			set { SetNormalizedPosition(value); }
 		}
 
-		public float horizontalNormalizedPosition
-		{
-			get { return m_NormalizedPosition.x; }
-			set { SetNormalizedPosition(new Vector2(value, m_NormalizedPosition.y)); }
-		}
-
 		public float verticalNormalizedPosition
 		{
 			get { return m_NormalizedPosition.y; }

@@ -51,7 +51,6 @@ namespace UnityEngine
 		Action<AsyncOperation> m_completed;
 		public bool isDone { get { bool done = IsDoneCore(); if (done) RaiseCompleted(); return done; } }
 		public float progress { get { return isDone ? 1f : 0f; } }
-		public bool allowSceneActivation { get; set; } = true;
 		public int priority { get; set; }
 		public event Action<AsyncOperation> completed
 		{

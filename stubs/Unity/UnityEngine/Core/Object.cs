@@ -16,7 +16,6 @@ namespace UnityEngine
 		public virtual string name { get { return m_name ?? ""; } set { m_name = value; } }
 		public HideFlags hideFlags { get; set; }
 
-		public int GetInstanceID() { return m_instanceId; }
 		public override string ToString() { return name + " (" + GetType().FullName + ")"; }
 		public override bool Equals(object other) { return other is Object o ? this == o : other == null && IsNull(this); }
 		public override int GetHashCode() { return m_instanceId; }

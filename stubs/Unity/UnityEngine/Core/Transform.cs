@@ -71,7 +71,6 @@ namespace UnityEngine
 			return t;
 		}
 
-		public int GetSiblingIndex() { return m_parent == null ? 0 : m_parent.m_children.IndexOf(this); }
 		public void SetSiblingIndex(int index)
 		{
 			if (m_parent == null) return;
@@ -112,7 +111,6 @@ namespace UnityEngine
 			var d = p - position;
 			return new Vector3(Div(d.x, s.x), Div(d.y, s.y), Div(d.z, s.z));
 		}
-		public Vector3 TransformVector(Vector3 v) { return Vector3.Scale(lossyScale, v); }
 		public Vector3 InverseTransformVector(Vector3 v)
 		{
 			var s = lossyScale;

@@ -145,11 +145,8 @@ namespace UnityEngine
 		}
 
 		public void SetBool(string name, bool value) { parameters[name] = value; }
-		public bool GetBool(string name) { return parameters.TryGetValue(name, out var v) && v is bool b && b; }
 		public void SetInteger(string name, int value) { parameters[name] = value; }
-		public int GetInteger(string name) { return parameters.TryGetValue(name, out var v) && v is int i ? i : 0; }
 		public void SetFloat(string name, float value) { parameters[name] = value; }
-		public float GetFloat(string name) { return parameters.TryGetValue(name, out var v) && v is float f ? f : 0f; }
 
 		internal void NameDefaultState(int layer, string name)
 		{
