@@ -225,13 +225,19 @@ namespace UnityEngine
 		{
 			if (m_destroyed) return;
 			if (activeInHierarchy) Lifecycle.ActivityChanged(this, false);
-			foreach (var child in transform.m_children.ToArray()) child.gameObject.DestroyNow();
-			foreach (var c in m_components.ToArray()) { Lifecycle.Destroyed(c); c.m_destroyed = true; }
+			// The whole tree hears OnDestroy before any of it is gone, as when Unity destroys a tree.
+			var tree = Descendants(true).ToList();
+			foreach (var g in tree)
+				foreach (var c in g.m_components.ToArray()) Lifecycle.Destroyed(c);
+			foreach (var g in tree)
+			{
+				foreach (var c in g.m_components) c.m_destroyed = true;
+				s_scene.Remove(g);
+				g.m_destroyed = true;
+			}
 			var p = transform.m_parent;
 			if (p != null) p.m_children.Remove(transform);
 			transform.m_parent = null;
-			s_scene.Remove(this);
-			m_destroyed = true;
 		}
 
 		internal void RemoveComponent(Component c)
