@@ -8,7 +8,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Master data (issue 4): the shipped s_* tables as StaticTextLoader loads them on the boot
+/// Master data: the shipped s_* tables as StaticTextLoader loads them on the boot
 /// (Initialize in the Announce scene, InitializeLocalData in GameManager), and the lookups the jobs use.
 /// </summary>
 public class MasterDataTests

@@ -5,7 +5,7 @@ using UnityEngine;
 using UnityEngine.Purchasing;
 using Xunit;
 
-/// <summary>The game's own code that calls the SDKs (issue 7): billing, ads, share, save data, asset bundles.</summary>
+/// <summary>The game's own code that calls the SDKs: billing, ads, share, save data, asset bundles.</summary>
 public class PluginJobTests
 {
 	const string PRODUCT_ID = "jp.standin.gudetama.goldegg10";
