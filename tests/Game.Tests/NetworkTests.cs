@@ -158,18 +158,35 @@ public class NetworkTests
 	}
 
 	[Fact]
-	public void TheGuidIsReadBackFromTheDataFolderAfterARestart()
+	public void TheGuidAndTheSoundSettingsAreReadBackFromTheDataFolderAfterARestart()
 	{
 		string data = Path.Combine(Path.GetTempPath(), "gudetama-net-" + Guid.NewGuid().ToString("N"));
 		string uid = Guid.NewGuid().ToString("N");
-		using (Boot(data, server => server.State.Uid = uid))
+		using (var host = Boot(data, server => server.State.Uid = uid))
 		{
 			Assert.Equal(uid, SaveDataManager.Get_Guid());
+			Assert.Equal(30, Application.targetFrameRate);
+
+			// the settings screen's volume button: the sliders moved, the power saving switched off, closed
+			Singleton<SceneManager>.Instance.ChangeScene(SceneManager.eScene.Settings);
+			Assert.True(host.RunUntilScene(SceneManager.eScene.Settings, 1000));
+			UnityEngine.Object.FindObjectOfType<SettingContoroller>().OnPressSettingVolume();
+			var sound = StartTests.RunningPopup<Popup_SoundVolume>();
+			sound.transform.Find("m_sliderBGM").GetComponent<UnityEngine.UI.Slider>().value = 0.3f;
+			sound.transform.Find("m_sliderSE").GetComponent<UnityEngine.UI.Slider>().value = 0.5f;
+			sound.transform.Find("m_sliderVoice").GetComponent<UnityEngine.UI.Slider>().value = 0.7f;
+			sound.OnPressLowPowerButton();
+			sound.OnPressClose();
 		}
+		// a new process starts at the engine's frame rate
+		Application.targetFrameRate = -1;
 		using (new GameHost(null, data).Start())
 		{
 			Engine.Frame();
 			Assert.Equal(uid, SaveDataManager.Get_Guid());
+			SoundManager sound = Singleton<SoundManager>.Instance;
+			Assert.Equal(new[] { 0.3f, 0.5f, 0.7f }, new[] { sound.bgmMasterVolume, sound.seMasterVolume, sound.voiceMasterVolume });
+			Assert.Equal(60, Application.targetFrameRate);
 		}
 	}
 

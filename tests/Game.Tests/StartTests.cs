@@ -18,7 +18,7 @@ public class StartTests
 		}
 	}
 
-	static T RunningPopup<T>() where T : PopupBase
+	internal static T RunningPopup<T>() where T : PopupBase
 	{
 		Assert.True(Engine.RunUntil(() => PopupManager.Instance.GetCurrent() != null && PopupManager.Instance.GetCurrent().GetPopup() is T
 			&& PopupManager.Instance.GetCurrent().GetState() == PopupQue.eState.Running, 300));

@@ -56,6 +56,7 @@ public class Popup_SoundVolume : PopupBase
 		SaveDataManager.Set_VolumeData(m_sliderBGM.value, m_sliderSE.value, m_sliderVoice.value);
 		var lowPower = !(m_toggleLowPower.value > 0.5f);
 		SaveDataManager.Set_Power(lowPower);
+		SaveDataManager.WriteSettingData();
 		Singleton<GameManager>.Instance.SetFrameMode(lowPower);
 		PopupManager.Instance.Close(this);
 	}

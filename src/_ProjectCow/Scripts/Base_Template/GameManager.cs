@@ -35,6 +35,9 @@ public class GameManager : Singleton<GameManager>
 	IEnumerator Start()
 	{
 		SaveDataManager.Init();
+		SaveData.SaveSettingData setting = SaveDataManager.Get_SaveSetting();
+		m_soundManager.InitVolume( setting.BgmMasterVolume, setting.SeMasterVolume, setting.VoiceMasterVolume );
+		SetFrameMode( setting.isHighPower );
 		yield return StaticTextLoader.InitializeLocalData();
 		m_sceneManager.Init();
 	}
@@ -70,10 +73,11 @@ public class GameManager : Singleton<GameManager>
 
 	/// <summary>
 	/// 省電力モード（低フレームレート）の切り替え
+	/// _highPower : 省電力にしない（SaveDataManager.Set_Power と同じ値）
 	/// </summary>
-	public void SetFrameMode( bool _lowPower )
+	public void SetFrameMode( bool _highPower )
 	{
-		Application.targetFrameRate = _lowPower ? 30 : 60;
+		Application.targetFrameRate = _highPower ? 60 : 30;
 	}
 
 	/// <summary>
