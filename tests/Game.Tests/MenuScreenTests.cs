@@ -41,6 +41,23 @@ public class MenuScreenTests
 	}
 
 	[Fact]
+	public void TheHomeMenusGiftButtonClosesTheMenuAndOpensThePresentBox()
+	{
+		using (GoTo(SceneManager.eScene.Home))
+		{
+			var home = UnityEngine.Object.FindObjectOfType<HomeController>();
+			UnityEngine.Object.FindObjectOfType<HomeUI>().OnPressMenu();
+			Assert.True(home.isDisableTouch);
+
+			home.transform.Find("menu_ui_canvas").GetComponentInChildren<MenuUIView>().OnPressGift();
+
+			var box = StartTests.RunningPopup<Popup_Notice>();
+			Assert.True(box.transform.Find("m_presentTab").GetComponent<UnityEngine.UI.Toggle>().isOn);
+			Assert.False(home.isDisableTouch);
+		}
+	}
+
+	[Fact]
 	public void ADrawOnTheGachaScreenSpendsTheEggsAndShowsTheJobDrawn()
 	{
 		// DB outlives the host, unlike in a new process: no items left by an earlier test (a ticket would be

@@ -468,6 +468,14 @@ public class HomeController : MonoBehaviour {
                 NullCheckUtil.Execute_Action(OnChangeDeck);
             }));
         };
+        menu_ui.onPressNotice = ()=>{
+            CloseMenu();
+            OnPressNotice();
+        };
+        menu_ui.onPressGift = ()=>{
+            CloseMenu();
+            OnPressPresent();
+        };
         menu_ui.onPressHome = OnRequestGoHome;
         menu_ui.onPressAdventure = OnRequestGoWorldMap;
         menu_ui.onPressGacha = OnRequestGoGacha;
