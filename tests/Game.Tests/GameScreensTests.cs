@@ -106,6 +106,7 @@ public class GameScreensTests
 				}
 				else if (Battle.gameObject.activeInHierarchy)
 				{
+					Walk(false);
 					Get<BattleUI>(Battle, "m_battleUI").OnClickAttack();
 				}
 				else if (Field.gameObject.activeInHierarchy && !Field.isDisableTouch)
@@ -132,7 +133,21 @@ public class GameScreensTests
 			Field.OnWalkButtonDown();
 		}
 
-		public void Dispose() { Host.Dispose(); }
+		// a later start in this process finds the static pools empty, not holding this start's objects
+		public void Dispose() { StaticResourcePool.UnLoad_All(); Host.Dispose(); }
+
+		/// <summary>Lets go of the walk button and taps the battle's escape button until the party gets away
+		/// (each try holds by chance); false if it never does.</summary>
+		public bool Escape(int _max)
+		{
+			Walk(false);
+			for (int i = 0; i < _max && Battle.gameObject.activeInHierarchy; i++)
+			{
+				if (i % 15 == 0) Get<BattleUI>(Battle, "m_battleUI").OnPressEscape();
+				Engine.Frame();
+			}
+			return !Battle.gameObject.activeInHierarchy;
+		}
 	}
 
 	[Fact]
@@ -158,6 +173,20 @@ public class GameScreensTests
 			Assert.Equal(GameClass.eEnemyStateType.EnemyEscape, DB.mUserStageProgress.enemyData[0].enemyState);
 			Assert.True(stage.PlayUntil(() => stage.Host.Server.State.ItemAmount(5) == tickets + 1, 600));
 			Assert.False(DB.GetStageBox(301).isCanOpen);
+		}
+	}
+
+	[Fact]
+	public void AfterAnEscapeFromStageOnesFirstBattleTheWalkGoesOnToTheBox()
+	{
+		using (var stage = new StageOne())
+		{
+			Assert.True(stage.PlayUntil(() => stage.Battle.gameObject.activeInHierarchy, 1200));
+
+			Assert.True(stage.Escape(3000));
+			Assert.Equal(GameClass.eEnemyStateType.PlayerEscape, DB.mUserStageProgress.enemyData[0].enemyState);
+
+			Assert.True(stage.PlayUntil(() => stage.Triggers.activeTrigger != null && stage.Triggers.activeTrigger.triggerID == 2, 4000));
 		}
 	}
 

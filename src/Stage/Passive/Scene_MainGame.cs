@@ -1058,6 +1058,7 @@ public class Scene_MainGame : SceneBase
 
 				// このタイミングで取る理由は、ルーレットハプニング取得のための情報が変わるため(主に兵長倍率)
 				this.rouletteManager.ChangeUnit(this.battleManager.GetEnemyParam());
+				this.fieldManager.StartField();
 				break;
 
 			case MainGameSceneEff.eAnimationType.Escape_Fail_End:

@@ -720,6 +720,7 @@ public class FieldManager : MonoBehaviour
 		else
 		{
 			m_isMovePressing = false;
+			Update_CharacterMove(false);
 		}
 	}
 
