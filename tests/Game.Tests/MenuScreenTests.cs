@@ -58,6 +58,21 @@ public class MenuScreenTests
 	}
 
 	[Fact]
+	public void ASilverEggFromTheTvTradedOnItsGetPopupOpensTheEggTrade()
+	{
+		using (var host = GoTo(SceneManager.eScene.Home, _server => { _server.State.SilverEgg = 20; _server.State.Seed.tv_rewards.RemoveAll(x => x.type != AssetType.SilverEgg); }))
+		{
+			UnityEngine.Object.FindObjectOfType<HomeUI>().OnPressTv();
+			StartTests.RunningPopup<Popup_LuckyChance_TV>().OnPressPlayTv();
+			StartTests.RunningPopup<Popup_ItemGet>().OnPressOk();
+
+			StartTests.RunningPopup<Popup_EggTrade>();
+			// 21 silver eggs: 2 gold eggs for 20 of them
+			Assert.Equal(1, host.Server.State.SilverEgg);
+		}
+	}
+
+	[Fact]
 	public void ADrawOnTheGachaScreenSpendsTheEggsAndShowsTheJobDrawn()
 	{
 		// DB outlives the host, unlike in a new process: no items left by an earlier test (a ticket would be

@@ -27,7 +27,7 @@ public class Popup_TicketTrade : PopupBase
 		var ExcangeItemData = StaticTextLoader.GetItemText(itemId);
 		var ReceiveItemData = StaticTextLoader.GetItemText(mAssetData.id);
 		var text = StaticTextLoader.GetCommonText("ExchangeItem");
-		string.Format(text, ExcangeItemData.name, DB.mConstantParam.ponTicketSpareExchangeNum * mAssetData.num, ReceiveItemData.name, mAssetData.num);
+		m_TxtMain.text = string.Format(text, ExcangeItemData.name, DB.mConstantParam.ponTicketSpareExchangeNum * mAssetData.num, ReceiveItemData.name, mAssetData.num);
 		return base.Load(_param);
 	}
 

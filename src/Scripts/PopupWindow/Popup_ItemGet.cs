@@ -168,7 +168,7 @@ public class Popup_ItemGet : PopupBase
 		switch ( (int)_request.input[ 0 ] )
 		{
 			// アイテム⇔金の卵
-			case (int)eAssetType.GoldEgg:
+			case (int)eAssetType.SilverEgg:
 			{
 				var dispAssetData = DB.mAssetData[ 0 ];
 				PopupManager.Instance.Open<Popup_EggTrade>( dispAssetData, new Action(() => {
