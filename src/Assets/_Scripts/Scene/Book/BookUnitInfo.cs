@@ -97,7 +97,7 @@ public class BookUnitInfo : MonoBehaviour
 
 		SetCorrectionText(m_unitData);
 
-		m_objIsPatryJoin.SetActive((System.Array.IndexOf(DB.GetDeckUnitIds(), m_unitData.unitId) > 0));
+		m_objIsPatryJoin.SetActive((System.Array.IndexOf(DB.GetDeckUnitIds(), m_unitData.unitId) >= 0));
 
 		m_eView = eViewState.Unit;
 	}

@@ -111,6 +111,7 @@ public class InterstitialManager : MonoBehaviour
 		//純広を再生した場合広告系統は再生しない
 		if ((DB.mPureAdInterstitial != null) && (DB.mPureAdInterstitial.adId > 0))
 		{
+			mPureInterstitialCount++;
 			PopupManager.Instance.Open<Popup_Interstitial>();
 			yield break;
 		}
