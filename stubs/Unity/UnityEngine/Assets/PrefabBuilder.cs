@@ -97,7 +97,12 @@ namespace UnityEngine
 				go.AddComponent(t);
 				added.Add(t);
 			}
-			Fill(go, added, depth, state);
+			// As when the fields make the children, the types on the way from the root count as being built: a reference of the
+			// new components to one of them (a cell's to the list's owner) stays empty rather than holding a copy of it.
+			var building = new List<Type>(added);
+			for (var up = go.transform.parent; up != null; up = up.parent)
+				building.AddRange(up.GetComponents(typeof(Component)).Select(c => c.GetType()));
+			Fill(go, building, depth, state);
 			// A new child named after an empty field of its parent fills it, as the children the fields make do.
 			var parent = go.transform.parent == null ? null : go.transform.parent.gameObject;
 			if (parent == null) return;
