@@ -34,9 +34,7 @@ public class BattleContactTests
 		Assert.True(_host.RunUntilScene(SceneManager.eScene.Home, 3000));
 		var home = UnityEngine.Object.FindObjectOfType<HomeController>();
 		UnityEngine.Object.FindObjectOfType<HomeUI>().OnPressAdventure();
-		var select = Get<StageSelectUI>(Get<StageSelect>(home, "m_stageSelect"), "m_stageSelectUi");
-		select.OnSelectChapter(1, 1, 1);
-		select.OnSelectStage(1, 1, 1, 1);
+		GameScreensTests.TapStageOne(Get<StageSelectUI>(Get<StageSelect>(home, "m_stageSelect"), "m_stageSelectUi"));
 		Assert.True(Engine.RunUntil(() => OpenPopup() is Popup_StageStart_Confirmation, 600));
 		Get<CustomUButton>(OpenPopup(), "m_okButton").onClick.Invoke();
 		Assert.True(_host.RunUntilScene(SceneManager.eScene.MainGame, 3000));

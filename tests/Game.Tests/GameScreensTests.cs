@@ -52,6 +52,23 @@ public class GameScreensTests
 		}
 	}
 
+	/// <summary>The one cell a list of the screen has made, once it is made and shown.</summary>
+	static T TheCell<T>(Component _screen) where T : Component
+	{
+		T[] cells = null;
+		Assert.True(Engine.RunUntil(() => (cells = _screen.GetComponentsInChildren<T>()).Length > 0, 60));
+		return Assert.Single(cells);
+	}
+
+	/// <summary>Stage 1 picked in the stage select as a player taps it: the cells of its area, its chapter and
+	/// itself, each alone in its list (stages 2 and 3 stay locked until stage 1 is cleared).</summary>
+	internal static void TapStageOne(StageSelectUI _ui)
+	{
+		TheCell<AreaSelectListCell>(_ui).OnPressSelect();
+		TheCell<ChapterCellView>(_ui).OnPressSelect();
+		TheCell<StageCellView>(_ui).OnPressSelect();
+	}
+
 	/// <summary>Stage 1 started from the stage select, played by pressing what a player presses.</summary>
 	sealed class StageOne : IDisposable
 	{
@@ -71,9 +88,7 @@ public class GameScreensTests
 			UnityEngine.Object.FindObjectOfType<HomeUI>().OnPressAdventure();
 			var stageSelect = Get<StageSelect>(home, "m_stageSelect");
 			StageSelectShown = stageSelect.gameObject.activeInHierarchy;
-			var ui = Get<StageSelectUI>(stageSelect, "m_stageSelectUi");
-			ui.OnSelectChapter(1, 1, 1);
-			ui.OnSelectStage(1, 1, 1, 1);
+			TapStageOne(Get<StageSelectUI>(stageSelect, "m_stageSelectUi"));
 			Assert.True(Engine.RunUntil(() => OpenPopup() is Popup_StageStart_Confirmation, 600));
 			Get<CustomUButton>(OpenPopup(), "m_okButton").onClick.Invoke();
 			Assert.True(Host.RunUntilScene(SceneManager.eScene.MainGame, 3000));
