@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using GameServerStandIn;
 using UnityEngine;
 using Xunit;
@@ -17,6 +18,8 @@ public class MenuScreenTests
 		if (_beforeStart != null) _beforeStart(host.Server);
 		host.Start();
 		Assert.True(host.RunUntilScene(SceneManager.eScene.Title, FRAMES));
+		// the static resource pools outlive an earlier start in this process: the icons they hold went with it
+		StaticResourcePool.UnLoad_All();
 		Singleton<SceneManager>.Instance.ChangeScene(_scene);
 		Assert.True(host.RunUntilScene(_scene, FRAMES));
 		return host;
@@ -37,6 +40,23 @@ public class MenuScreenTests
 			Assert.NotNull(controller);
 			Assert.True(controller.gameObject.activeInHierarchy);
 			Assert.Equal(_scene.ToString(), controller.GetComponentInParent<SceneBase>().name.Replace("(Clone)", ""));
+		}
+	}
+
+	[Fact]
+	public void TheItemsScreenShowsTheSeedsItemsAsIconsInItsListsCellAndATapOnOneOpensItsDetail()
+	{
+		using (GoTo(SceneManager.eScene.Item))
+		{
+			var list = UnityEngine.Object.FindObjectOfType<ItemList>();
+			// a cell holds a row of four icons: the three items held show, once the icon's prefab is in and each is set
+			UIIcon.IconItem[] icons = null;
+			Assert.True(Engine.RunUntil(() => (icons = list.GetComponentsInChildren<UIIcon.IconItem>()).Length == 3 && icons.All(_icon => _icon.initData != null), FRAMES));
+			Assert.Single(list.GetComponentsInChildren<ItemListScrollCell>());
+			Assert.Equal(new[] { 1, 2, 3 }, icons.Select(_icon => _icon.initData.itemId));
+
+			icons[1].PressIcon();
+			Assert.True(Engine.RunUntil(() => PopupManager.Instance.GetCurrent() != null && PopupManager.Instance.GetCurrent().GetPopup() is Popup_ItemDetail, FRAMES));
 		}
 	}
 
