@@ -32,6 +32,7 @@ public class BattleContactTests
 		StaticResourcePool.UnLoad_All();
 		Singleton<SceneManager>.Instance.ChangeScene(SceneManager.eScene.Home);
 		Assert.True(_host.RunUntilScene(SceneManager.eScene.Home, 3000));
+		PlayerSteps.CloseHomeInterstitial();
 		var home = UnityEngine.Object.FindObjectOfType<HomeController>();
 		UnityEngine.Object.FindObjectOfType<HomeUI>().OnPressAdventure();
 		var select = Get<StageSelectUI>(Get<StageSelect>(home, "m_stageSelect"), "m_stageSelectUi");

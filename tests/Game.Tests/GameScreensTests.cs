@@ -25,6 +25,7 @@ public class GameScreensTests
 		Assert.True(host.RunUntilScene(SceneManager.eScene.Title, 1000));
 		Singleton<SceneManager>.Instance.ChangeScene(_scene);
 		Assert.True(host.RunUntilScene(_scene, 3000));
+		if (_scene == SceneManager.eScene.Home) PlayerSteps.CloseHomeInterstitial();
 		return host;
 	}
 

@@ -19,6 +19,7 @@ public class MenuScreenTests
 		Assert.True(host.RunUntilScene(SceneManager.eScene.Title, FRAMES));
 		Singleton<SceneManager>.Instance.ChangeScene(_scene);
 		Assert.True(host.RunUntilScene(_scene, FRAMES));
+		if (_scene == SceneManager.eScene.Home) PlayerSteps.CloseHomeInterstitial();
 		return host;
 	}
 

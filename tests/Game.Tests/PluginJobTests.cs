@@ -76,11 +76,9 @@ public class PluginJobTests
 	[Fact]
 	public void MovieAdChosenByTheServersRatesReportsFinishedUnskipped()
 	{
-		using (var host = new GameHost())
+		NendMovieHelper.Release();	// a video an earlier start loaded went with that start's frames
+		using (var host = new GameHost().Start())
 		{
-			host.Server.State.Seed.ad_setting.movie_rate_nend = 1;
-			host.Server.State.Seed.data_version++;	// a new version, so that a client holding older settings takes these
-			host.Start();
 			Assert.True(host.RunUntilScene(SceneManager.eScene.Title, 1000));
 			bool? skipped = null;
 
@@ -95,8 +93,11 @@ public class PluginJobTests
 	[Fact]
 	public void MovieAdDoesNotPlayWhenTheServerGivesNoNetworkARate()
 	{
-		using (var host = new GameHost().Start())
+		using (var host = new GameHost())
 		{
+			host.Server.State.Seed.ad_setting.movie_rate_nend = 0;
+			host.Server.State.Seed.data_version++;	// a new version, so that a client holding older settings takes these
+			host.Start();
 			Assert.True(host.RunUntilScene(SceneManager.eScene.Title, 1000));
 			bool finished = false;
 

@@ -18,13 +18,6 @@ public class StartTests
 		}
 	}
 
-	static T RunningPopup<T>() where T : PopupBase
-	{
-		Assert.True(Engine.RunUntil(() => PopupManager.Instance.GetCurrent() != null && PopupManager.Instance.GetCurrent().GetPopup() is T
-			&& PopupManager.Instance.GetCurrent().GetState() == PopupQue.eState.Running, 300));
-		return (T)PopupManager.Instance.GetCurrent().GetPopup();
-	}
-
 	[Fact]
 	public void ANewPlayerAgreesNamesThemselvesAndGoesOnToTheOpening()
 	{
@@ -32,13 +25,13 @@ public class StartTests
 		{
 			Assert.True(host.RunUntilScene(SceneManager.eScene.Title, 1000));
 			Object.FindObjectOfType<Scene_Title>().OnPressStart();
-			RunningPopup<Popup_Agreement>().OnPressClose();
+			PlayerSteps.RunningPopup<Popup_Agreement>().OnPressClose();
 
-			var naming = RunningPopup<Popup_Input_Name>();
+			var naming = PlayerSteps.RunningPopup<Popup_Input_Name>();
 			var input = naming.GetComponentInChildren<TMPro.TMP_InputField>(true);
 			input.text = "name";
 			naming.OnPressNameRequest();
-			RunningPopup<Popup_Common>();
+			PlayerSteps.RunningPopup<Popup_Common>();
 			Assert.Equal("", host.Server.State.NickName);
 
 			PopupManager.Instance.Close(PopupManager.Instance.GetCurrent());

@@ -1,0 +1,22 @@
+using UnityEngine;
+using Xunit;
+
+/// <summary>Steps a player takes, shared by the tests that play on from the start.</summary>
+public static class PlayerSteps
+{
+	/// <summary>Pumps frames until a T is the popup on top and running; returns it.</summary>
+	public static T RunningPopup<T>() where T : PopupBase
+	{
+		Assert.True(Engine.RunUntil(() => PopupManager.Instance.GetCurrent() != null && PopupManager.Instance.GetCurrent().GetPopup() is T
+			&& PopupManager.Instance.GetCurrent().GetState() == PopupQue.eState.Running, 300));
+		return (T)PopupManager.Instance.GetCurrent().GetPopup();
+	}
+
+	/// <summary>Entering Home opens the sponsored interstitial (the seed's ad settings show it on every entry):
+	/// a player closes it with its × before pressing anything on Home. Call it once Home is the scene.</summary>
+	public static void CloseHomeInterstitial()
+	{
+		RunningPopup<Popup_Interstitial>().OnPressClose();
+		Assert.True(Engine.RunUntil(() => PopupManager.Instance.GetCurrent() == null, 300));
+	}
+}
