@@ -778,10 +778,12 @@ namespace GameServerStandIn
 		}
 
 		// present/present_tv: play_count, track_num → asset, tv, user, jobs, units, items.
-		// One reward (by weight) per movie, up to the ad setting's tv_day_limit a day.
+		// One reward (by weight) per movie, up to the ad setting's tv_day_limit a day. The tv's
+		// updateSec is the moment the day's count resets (the next day's start), as HomeUI and
+		// Popup_LuckyChance_TV_Inactive read it; once it has passed, the count starts again.
 		private void PresentTv(Request _request, Answer _answer, int _now)
 		{
-			if (m_state.TvUpdateSec > 0 && PlayerState.DayOf(m_state.TvUpdateSec) != PlayerState.DayOf(_now))
+			if (m_state.TvUpdateSec < _now)
 			{
 				m_state.TvPlayCount = 0;
 			}
@@ -796,7 +798,7 @@ namespace GameServerStandIn
 				results.Add(m_state.Grant(m_state.DrawFrom(m_state.Seed.tv_rewards)));
 			}
 			m_state.TvPlayCount++;
-			m_state.TvUpdateSec = _now;
+			m_state.TvUpdateSec = PlayerState.NextDayStart(_now);
 			_answer.Add(Blocks.Assets(results));
 			_answer.Add(Blocks.UserTv(m_state));
 			DefaultAsset(_answer);

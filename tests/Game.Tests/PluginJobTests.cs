@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using GameServerStandIn;
 using UnityEngine;
 using UnityEngine.Purchasing;
 using Xunit;
@@ -105,6 +106,47 @@ public class PluginJobTests
 			for (int i = 0; i < 5; i++) Engine.Frame();
 
 			Assert.False(finished);
+		}
+	}
+
+	[Fact]
+	public void AfterTheDaysLastTvMovieTheTvIsInactiveUntilTheResetTime()
+	{
+		// a server whose clock runs with the game's frames, from a minute before a day's reset
+		int reset = PlayerState.NextDayStart((int)DateTimeOffset.UtcNow.ToUnixTimeSeconds());
+		using (var host = new GameHost())
+		using (var server = new GameServer(0, null, () => reset - 60 + (int)Time.realtimeSinceStartup))
+		{
+			server.Start();
+			Environment.SetEnvironmentVariable("GAME_SERVER_URL", server.BaseUrl);
+			host.Start();
+			Assert.True(host.RunUntilScene(SceneManager.eScene.Title, 1000));
+			Singleton<SceneManager>.Instance.ChangeScene(SceneManager.eScene.Home);
+			Assert.True(host.RunUntilScene(SceneManager.eScene.Home, 3000));
+			PlayerSteps.CloseHomeInterstitial();
+			var home = UnityEngine.Object.FindObjectOfType<HomeUI>();
+
+			// each movie's reward popup leads back to the TV, the last one to the inactive popup
+			home.OnPressTv();
+			for (int i = 0; i < server.State.Seed.ad_setting.tv_day_limit; i++)
+			{
+				PlayerSteps.RunningPopup<Popup_LuckyChance_TV>().OnPressPlayTv();
+				PlayerSteps.RunningPopup<Popup_ItemGet>().OnPressOk();
+			}
+			PlayerSteps.RunningPopup<Popup_LuckyChance_TV_Inactive>().OnPressClose();
+			Assert.Equal(reset, DB.mUserTvData.updateSec);
+
+			// a second before the reset it still is
+			Assert.True(Engine.RunUntil(() => TimeManager.serverTime >= reset - 1, 3000));
+			home.OnPressTv();
+			PlayerSteps.RunningPopup<Popup_LuckyChance_TV_Inactive>().OnPressClose();
+
+			// past the reset time the TV is offered again, and the server counts the day afresh
+			Assert.True(Engine.RunUntil(() => TimeManager.serverTime > reset, 100));
+			home.OnPressTv();
+			PlayerSteps.RunningPopup<Popup_LuckyChance_TV>().OnPressPlayTv();
+			PlayerSteps.RunningPopup<Popup_ItemGet>();
+			Assert.Equal(1, server.State.TvPlayCount);
 		}
 	}
 
