@@ -58,9 +58,9 @@ public class NetworkTests
 	}
 
 	// one draw, with the input as GachaController adds it: id, time, today's GP draws, multiple, ticket, movie
-	static Caller DrawGacha(int _gachaId)
+	static Caller DrawGacha(int _gachaId, int _movie = 0)
 	{
-		return Request(CONNECTION_TYPE.DRAW_GACHA, _gachaId, TimeManager.serverTime, 0, 0, 0, 0);
+		return Request(CONNECTION_TYPE.DRAW_GACHA, _gachaId, TimeManager.serverTime, 0, 0, 0, _movie);
 	}
 
 	#region jobs
@@ -108,6 +108,27 @@ public class NetworkTests
 			Assert.Equal(eggs - price, s.GoldEggSum);
 			Assert.Equal(s.GoldEggSum, DB.mUser.gold_egg_sum);
 			Assert.Single(DB.mAssetData);
+		}
+	}
+
+	[Fact]
+	public void TheDaysFirstMovieDrawOfferedOnTheGachaScreenSucceedsAndASecondIsRefused()
+	{
+		using (var host = Boot())
+		{
+			SeedGacha gacha = host.Server.State.Seed.gachas[0];
+			Singleton<SceneManager>.Instance.ChangeScene(SceneManager.eScene.Gacha);
+			Assert.True(host.RunUntilScene(SceneManager.eScene.Gacha, 3000));
+			int eggs = host.Server.State.GoldEggSum;
+
+			// the day's first visit offers the movie draw; once it is drawn, the next one is a day away
+			PlayerSteps.RunningPopup<Popup_LuckyChance>().OnPressPlay();
+			Pump(() => DB.mGachaData[0].nextMovieTime > TimeManager.serverTime);
+			Assert.Equal(eggs, host.Server.State.GoldEggSum);
+
+			Caller caller = DrawGacha(gacha.id, 1);
+			Assert.NotNull(ErrorPopup);
+			Assert.Equal(0, caller.answered);
 		}
 	}
 
