@@ -403,7 +403,8 @@ namespace GameServerStandIn
 				throw new Refusal("ステージがありません", "ステージ " + stageId + " はありません。");
 			}
 			StageClearState state = m_state.StageState(stageId);
-			if (state == StageClearState.Unknown)
+			// a stage entered with an item (a map) is opened by that item, not by the stage before it
+			if (state == StageClearState.Unknown && stage.item_id <= 0)
 			{
 				throw new Refusal("まだ遊べません", "ステージ " + stageId + " はまだ開いていません。");
 			}

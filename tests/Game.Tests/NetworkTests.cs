@@ -147,6 +147,37 @@ public class NetworkTests
 	}
 
 	[Fact]
+	public void UsingTheTreasureMapFromTheHomeMenuBeginsItsStageOnTheServer()
+	{
+		// DB and the static resource pools outlive an earlier start in this process: its stage and its pooled objects are gone
+		DB.mUserStageProgress = null;
+		using (var host = Boot())
+		{
+			StaticResourcePool.UnLoad_All();
+			PlayerState s = host.Server.State;
+			SeedStage mapStage = s.Seed.stages.Single(x => x.item_id > 0);
+			Singleton<SceneManager>.Instance.ChangeScene(SceneManager.eScene.Home);
+			Assert.True(host.RunUntilScene(SceneManager.eScene.Home, 3000));
+			PlayerSteps.CloseHomeInterstitial();
+
+			UnityEngine.Object.FindObjectOfType<HomeUI>().OnPressMenu();
+			// the menu HomeController made and wired (the scene's prefab holds an unwired one too)
+			UnityEngine.Object.FindObjectsOfType<MenuUIView>().Single(_menu => _menu.onPressMap != null).OnPressMap();
+			var hunt = PlayerSteps.RunningPopup<Popup_TreasureHunt>();
+			Pump(() => hunt.GetComponentInChildren<UIIcon.IconItem>() != null);
+			hunt.GetComponentInChildren<UIIcon.IconItem>().PressIcon();
+			PlayerSteps.RunningPopup<Popup_UseTresureMap>().OnPressUse();
+
+			Assert.True(host.RunUntilScene(SceneManager.eScene.MainGame, 3000));
+			Pump(() => s.Progress != null);
+			Assert.Equal(mapStage.id, s.Progress.StageId);
+			Assert.Equal(0, s.ItemAmount(mapStage.item_id));
+			// a later start in this process finds the pools empty
+			StaticResourcePool.UnLoad_All();
+		}
+	}
+
+	[Fact]
 	public void TheBossEventsStagesRankingAndRewardsAreReadIntoDB()
 	{
 		using (var host = Boot())
