@@ -22,6 +22,7 @@ public class MenuScreenTests
 		StaticResourcePool.UnLoad_All();
 		Singleton<SceneManager>.Instance.ChangeScene(_scene);
 		Assert.True(host.RunUntilScene(_scene, FRAMES));
+		if (_scene == SceneManager.eScene.Home) PlayerSteps.CloseHomeInterstitial();
 		return host;
 	}
 
@@ -54,7 +55,7 @@ public class MenuScreenTests
 
 			home.transform.Find("menu_ui_canvas").GetComponentInChildren<MenuUIView>().OnPressGift();
 
-			var box = StartTests.RunningPopup<Popup_Notice>();
+			var box = PlayerSteps.RunningPopup<Popup_Notice>();
 			Assert.True(box.transform.Find("m_presentTab").GetComponent<UnityEngine.UI.Toggle>().isOn);
 			Assert.False(home.isDisableTouch);
 		}
@@ -66,10 +67,10 @@ public class MenuScreenTests
 		using (var host = GoTo(SceneManager.eScene.Home, _server => { _server.State.SilverEgg = 20; _server.State.Seed.tv_rewards.RemoveAll(x => x.type != AssetType.SilverEgg); }))
 		{
 			UnityEngine.Object.FindObjectOfType<HomeUI>().OnPressTv();
-			StartTests.RunningPopup<Popup_LuckyChance_TV>().OnPressPlayTv();
-			StartTests.RunningPopup<Popup_ItemGet>().OnPressOk();
+			PlayerSteps.RunningPopup<Popup_LuckyChance_TV>().OnPressPlayTv();
+			PlayerSteps.RunningPopup<Popup_ItemGet>().OnPressOk();
 
-			StartTests.RunningPopup<Popup_EggTrade>();
+			PlayerSteps.RunningPopup<Popup_EggTrade>();
 			// 21 silver eggs: 2 gold eggs for 20 of them
 			Assert.Equal(1, host.Server.State.SilverEgg);
 		}
@@ -88,7 +89,7 @@ public class MenuScreenTests
 			Assert.Equal(new[] { 1, 2, 3 }, icons.Select(_icon => _icon.initData.itemId));
 
 			icons[1].PressIcon();
-			StartTests.RunningPopup<Popup_ItemDetail>();
+			PlayerSteps.RunningPopup<Popup_ItemDetail>();
 		}
 	}
 

@@ -58,9 +58,9 @@ public class NetworkTests
 	}
 
 	// one draw, with the input as GachaController adds it: id, time, today's GP draws, multiple, ticket, movie
-	static Caller DrawGacha(int _gachaId)
+	static Caller DrawGacha(int _gachaId, int _movie = 0)
 	{
-		return Request(CONNECTION_TYPE.DRAW_GACHA, _gachaId, TimeManager.serverTime, 0, 0, 0, 0);
+		return Request(CONNECTION_TYPE.DRAW_GACHA, _gachaId, TimeManager.serverTime, 0, 0, 0, _movie);
 	}
 
 	#region jobs
@@ -112,6 +112,27 @@ public class NetworkTests
 	}
 
 	[Fact]
+	public void TheDaysFirstMovieDrawOfferedOnTheGachaScreenSucceedsAndASecondIsRefused()
+	{
+		using (var host = Boot())
+		{
+			SeedGacha gacha = host.Server.State.Seed.gachas[0];
+			Singleton<SceneManager>.Instance.ChangeScene(SceneManager.eScene.Gacha);
+			Assert.True(host.RunUntilScene(SceneManager.eScene.Gacha, 3000));
+			int eggs = host.Server.State.GoldEggSum;
+
+			// the day's first visit offers the movie draw; once it is drawn, the next one is a day away
+			PlayerSteps.RunningPopup<Popup_LuckyChance>().OnPressPlay();
+			Pump(() => DB.mGachaData[0].nextMovieTime > TimeManager.serverTime);
+			Assert.Equal(eggs, host.Server.State.GoldEggSum);
+
+			Caller caller = DrawGacha(gacha.id, 1);
+			Assert.NotNull(ErrorPopup);
+			Assert.Equal(0, caller.answered);
+		}
+	}
+
+	[Fact]
 	public void BeginningAStageBringsItsEnemiesAsTheProgress()
 	{
 		using (var host = Boot())
@@ -122,6 +143,37 @@ public class NetworkTests
 
 			Assert.Equal(stage.id, DB.mUserStageProgress.stageId);
 			Assert.Equal(stage.enemy_ids, DB.mUserStageProgress.enemyData.Select(x => x.enemyId));
+		}
+	}
+
+	[Fact]
+	public void UsingTheTreasureMapFromTheHomeMenuBeginsItsStageOnTheServer()
+	{
+		// DB and the static resource pools outlive an earlier start in this process: its stage and its pooled objects are gone
+		DB.mUserStageProgress = null;
+		using (var host = Boot())
+		{
+			StaticResourcePool.UnLoad_All();
+			PlayerState s = host.Server.State;
+			SeedStage mapStage = s.Seed.stages.Single(x => x.item_id > 0);
+			Singleton<SceneManager>.Instance.ChangeScene(SceneManager.eScene.Home);
+			Assert.True(host.RunUntilScene(SceneManager.eScene.Home, 3000));
+			PlayerSteps.CloseHomeInterstitial();
+
+			UnityEngine.Object.FindObjectOfType<HomeUI>().OnPressMenu();
+			// the menu HomeController made and wired (the scene's prefab holds an unwired one too)
+			UnityEngine.Object.FindObjectsOfType<MenuUIView>().Single(_menu => _menu.onPressMap != null).OnPressMap();
+			var hunt = PlayerSteps.RunningPopup<Popup_TreasureHunt>();
+			Pump(() => hunt.GetComponentInChildren<UIIcon.IconItem>() != null);
+			hunt.GetComponentInChildren<UIIcon.IconItem>().PressIcon();
+			PlayerSteps.RunningPopup<Popup_UseTresureMap>().OnPressUse();
+
+			Assert.True(host.RunUntilScene(SceneManager.eScene.MainGame, 3000));
+			Pump(() => s.Progress != null);
+			Assert.Equal(mapStage.id, s.Progress.StageId);
+			Assert.Equal(0, s.ItemAmount(mapStage.item_id));
+			// a later start in this process finds the pools empty
+			StaticResourcePool.UnLoad_All();
 		}
 	}
 
@@ -171,7 +223,7 @@ public class NetworkTests
 			Singleton<SceneManager>.Instance.ChangeScene(SceneManager.eScene.Settings);
 			Assert.True(host.RunUntilScene(SceneManager.eScene.Settings, 1000));
 			UnityEngine.Object.FindObjectOfType<SettingContoroller>().OnPressSettingVolume();
-			var sound = StartTests.RunningPopup<Popup_SoundVolume>();
+			var sound = PlayerSteps.RunningPopup<Popup_SoundVolume>();
 			sound.transform.Find("m_sliderBGM").GetComponent<UnityEngine.UI.Slider>().value = 0.3f;
 			sound.transform.Find("m_sliderSE").GetComponent<UnityEngine.UI.Slider>().value = 0.5f;
 			sound.transform.Find("m_sliderVoice").GetComponent<UnityEngine.UI.Slider>().value = 0.7f;
