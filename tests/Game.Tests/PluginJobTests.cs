@@ -83,8 +83,8 @@ public class PluginJobTests
 			Assert.True(host.RunUntilScene(SceneManager.eScene.Title, 1000));
 			bool? skipped = null;
 
-			// The first call starts loading the ad; a later one plays it.
-			Assert.True(Engine.RunUntil(() => AdMovieSelector.Play(AdMovieSelector.eZone.TestMovie, s => skipped = s), 10));
+			// the boot loaded the ad: the first call plays it
+			Assert.True(AdMovieSelector.Play(AdMovieSelector.eZone.TestMovie, s => skipped = s));
 			Assert.True(Engine.RunUntil(() => skipped != null, 10));
 
 			Assert.False(skipped.Value);

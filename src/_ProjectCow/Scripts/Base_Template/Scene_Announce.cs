@@ -25,9 +25,8 @@ public class Scene_Announce : SceneBase
 			yield return null;
 		}
 
-		// 広告と課金の準備（サーバーの広告設定と課金商品が揃ってから）
+		// 課金の準備（サーバーの課金商品が揃ってから）
 		GameObject root = Singleton<GameManager>.Instance.gameObject;
-		InterstitialManager.SetUp( root ).Init();
 		var items = ( DB.mPaymentShopData ?? new SystemData.PaymentShopData[0] )
 			.Select( _data => new IAPHelper.PurchaseItem( _data.productId, ProductType.Consumable ) ).ToList();
 		IAPHelper.SetUp( root, string.Empty, items );
@@ -35,6 +34,11 @@ public class Scene_Announce : SceneBase
 		yield return Singleton<ResourceManager>.Instance.Init();
 		yield return Singleton<ResourceManager>.Instance.BatchABDownload();
 		yield return StaticTextLoader.Initialize();
+
+		// 広告の準備（サーバーの広告設定と広告の ID のマスターデータが揃ってから）
+		InterstitialManager.SetUp( root ).Init();
+		if( DB.mAdSetting != null && DB.mAdSetting.movieRateNend > 0 ) NendMovieHelper.Init();
+		if( DB.mAdSetting != null && DB.mAdSetting.movieRateMaio > 0 ) MaioHelper.Init();
 		yield return base.Init();
 	}
 
