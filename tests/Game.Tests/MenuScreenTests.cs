@@ -41,12 +41,16 @@ public class MenuScreenTests
 	}
 
 	[Fact]
-	public void ADrawOnTheGachaScreenSpendsTheEggsAndShowsTheJobDrawn()
+	public void ADrawOnTheGachaScreenSpendsTheEggsAndShowsTheJobDrawnAndATenDrawShowsItsTenResults()
 	{
 		// DB outlives the host, unlike in a new process: no items left by an earlier test (a ticket would be
 		// drawn with first), and only the job the player holds, so that a new job doesn't show in a later boot
 		DB.mUserItem = null;
-		using (var host = GoTo(SceneManager.eScene.Gacha, _server => _server.State.Seed.gachas[0].pool.RemoveAll(x => !(x.type == AssetType.Job && _server.State.Jobs.ContainsKey(x.id)))))
+		using (var host = GoTo(SceneManager.eScene.Gacha, _server =>
+		{
+			_server.State.Seed.gachas[0].pool.RemoveAll(x => !(x.type == AssetType.Job && _server.State.Jobs.ContainsKey(x.id)));
+			_server.State.FreeGoldEgg = 50;
+		}))
 		{
 			// the daily movie offer opens first on the day's first visit: leave it
 			if (Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType<Popup_LuckyChance>() != null, 60))
@@ -63,6 +67,24 @@ public class MenuScreenTests
 			Assert.True(Engine.RunUntil(() => PopupManager.Instance.GetCurrent() != null && PopupManager.Instance.GetCurrent().GetState() == PopupQue.eState.Running, FRAMES));
 			Assert.Equal(eggs - host.Server.State.Seed.gachas[0].single_price, host.Server.State.GoldEggSum);
 			Assert.IsType<Popup_JobGet>(PopupManager.Instance.GetCurrent().GetPopup());
+
+			// the ten draw: each egg opens in turn on its result's icon, and each job drawn shows until closed
+			((Popup_JobGet)PopupManager.Instance.GetCurrent().GetPopup()).OnPressClose();
+			Assert.True(Engine.RunUntil(() => PopupManager.Instance.GetCurrent() == null, FRAMES));
+			eggs = host.Server.State.GoldEggSum;
+			gacha.OnPressDrawMultiple();
+			Assert.True(Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType<GachaChikinsObj>() == null, FRAMES));
+			gacha.OnPressGachaEffectTap();
+			for (int shown = 0; shown < 10; shown++)
+			{
+				Assert.True(Engine.RunUntil(() => PopupManager.Instance.GetCurrent() != null && PopupManager.Instance.GetCurrent().GetState() == PopupQue.eState.Running, FRAMES));
+				((Popup_JobGet)PopupManager.Instance.GetCurrent().GetPopup()).OnPressClose();
+			}
+			Assert.Equal(eggs - host.Server.State.Seed.gachas[0].multiple_price, host.Server.State.GoldEggSum);
+			Assert.True(Engine.RunUntil(() => gacha.GetComponentsInChildren<UIIcon.IconJob>().Length == 10 && PopupManager.Instance.GetCurrent() == null, FRAMES));
+			gacha.OnPressMultipleGachaFinish();
+			gacha.OnPressHomeBack();
+			Assert.True(host.RunUntilScene(SceneManager.eScene.Home, FRAMES));
 		}
 	}
 }
