@@ -105,8 +105,11 @@ public class BattleContactTests
 			Tap(ui, new Vector2(100, 100));
 			Assert.Equal(1f, battle.GetEnemyHpNormalized());
 
-			// the battle's camera looks at the enemy: a tap at the screen's centre lands on it, and stage 1's first enemy falls to one hit
-			Tap(ui, new Vector2(Screen.width / 2, Screen.height / 2));
+			// the battle's camera looks at the enemy: a tap at the screen's centre lands on it, and stage 1's first enemy falls to a few hits
+			var centre = new Vector2(Screen.width / 2, Screen.height / 2);
+			Tap(ui, centre);
+			Assert.InRange(battle.GetEnemyHpNormalized(), 0.01f, 0.99f);
+			for (int hits = 1; hits < 10 && battle.GetEnemyHpNormalized() > 0f; hits++) Tap(ui, centre);
 			Assert.Equal(0f, battle.GetEnemyHpNormalized());
 			Assert.Equal(GameClass.eEnemyStateType.Dead, DB.mUserStageProgress.enemyData[0].enemyState);
 			// a tap on the clear view goes on to the chance to scout it
