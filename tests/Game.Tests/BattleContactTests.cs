@@ -80,7 +80,7 @@ public class BattleContactTests
 	}
 
 	/// <summary>A finger's tap on the battle's attack area at a screen point, then the egg's flight.</summary>
-	static void Tap(BattleUI _ui, Vector2 _at)
+	internal static void Tap(BattleUI _ui, Vector2 _at)
 	{
 		Input.SetTouches(new Touch { fingerId = 0, position = _at, phase = TouchPhase.Began });
 		_ui.OnPointerDownAttack();

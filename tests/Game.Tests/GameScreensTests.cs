@@ -132,7 +132,40 @@ public class GameScreensTests
 			Field.OnWalkButtonDown();
 		}
 
-		public void Dispose() { Host.Dispose(); }
+		public void Dispose()
+		{
+			// a later start in this process finds the pools empty, and DB without the stages a clear opened
+			StaticResourcePool.UnLoad_All();
+			DB.mUserStage = null;
+			Host.Dispose();
+		}
+
+		/// <summary>A tap on the enemy, where the battle's camera looks, as BattleContactTests taps.</summary>
+		public void TapEnemy() { BattleContactTests.Tap(Get<BattleUI>(Battle, "m_battleUI"), new Vector2(Screen.width / 2, Screen.height / 2)); }
+
+		/// <summary>PlayUntil, but in battle the taps land on the enemy; a beaten enemy's clear view is tapped
+		/// through and the chance to scout it is refused.</summary>
+		public bool FightUntil(Func<bool> _condition, int _max)
+		{
+			var units = Get<BattleUnitParamModel>(Battle, "m_battle_unit_param_model");
+			return PlayUntil(() =>
+			{
+				if (_condition()) return true;
+				if (!Battle.gameObject.activeInHierarchy || PopupManager.Instance.GetCurrent() != null) return false;
+				if (!units.isEnemyDead)
+				{
+					if (Get<bool>(Battle, "m_battle_started")) TapEnemy();
+					return false;
+				}
+				var chance = Battle.GetComponentInChildren<BattleScoutChanceUI>();
+				if (chance != null) Get<SelectView>(chance, "m_selectView").OnPressNo();
+				else Input.SetKeyDown(KeyCode.Mouse0);
+				return false;
+			}, _max);
+		}
+
+		/// <summary>The player lets go of the walk button.</summary>
+		public void StopWalking() { Walk(false); }
 	}
 
 	[Fact]
@@ -178,6 +211,64 @@ public class GameScreensTests
 
 			controller.OnPressBackBtn();
 			Assert.True(host.RunUntilScene(SceneManager.eScene.Home, 3000));
+		}
+	}
+
+	[Fact]
+	public void StageOneWonTapByTapOpensTheGoalWhoseNextButtonBeginsStageTwo()
+	{
+		using (var stage = new StageOne())
+		{
+			FieldClear goal = null;
+			Assert.True(stage.FightUntil(() => (goal = UnityEngine.Object.FindObjectOfType<FieldClear>()) != null && goal.IsEnable, 6000));
+			goal.transform.Find("Next").GetComponent<CustomUButton>().onClick.Invoke();
+
+			// stage 2 begins on the server, and its field takes the walk
+			Assert.True(stage.PlayUntil(() => DB.mUserStageProgress != null && DB.mUserStageProgress.stageId == 2 && !stage.Field.isDisableTouch, 3000));
+			Assert.Equal(2, stage.Host.Server.State.Progress.StageId);
+		}
+	}
+
+	[Fact]
+	public void AHerbUsedFromTheFieldMenuPlaysItsEffectAndTheWalkGoesOn()
+	{
+		using (var stage = new StageOne())
+		{
+			// past the first enemy, the player stops and takes the herb from the field menu's tools
+			Assert.True(stage.PlayUntil(() => stage.Battle.gameObject.activeInHierarchy, 1200));
+			Assert.True(stage.FightUntil(() => !stage.Battle.gameObject.activeInHierarchy && stage.Triggers.activeTrigger == null && !stage.Field.isDisableTouch, 3000));
+			stage.StopWalking();
+			Get<FieldUI>(stage.Field, "fieldUI").OnPressMenu();
+			Get<MenuUIView>(stage.Field, "menu_ui").OnPressTools();
+			Assert.True(Engine.RunUntil(() => OpenPopup() is Popup_ItemList, 600));
+			OpenPopup().GetComponentsInChildren<UIIcon.IconItem>().First(_icon => _icon.initData.itemId == 1).PressIcon();
+			Assert.True(Engine.RunUntil(() => OpenPopup() is Popup_UseBattleItem, 600));
+			Get<CustomUButton>(OpenPopup(), "m_okButton").onClick.Invoke();
+
+			// the herb's effect plays out, then the walk goes on to the next enemy
+			Assert.True(stage.PlayUntil(() => stage.Battle.gameObject.activeInHierarchy, 1200));
+		}
+	}
+
+	[Fact]
+	public void OrbsDroppedByHitsChargeACompanionWhoseSkillThenFires()
+	{
+		using (var stage = new StageOne())
+		{
+			var units = Get<BattleUnitParamModel>(stage.Battle, "m_battle_unit_param_model");
+			int charged = -1;
+			Assert.True(stage.FightUntil(() =>
+			{
+				charged = Enumerable.Range(0, 3).FirstOrDefault(_i => units.IsChargedCompanionSkill(_i), -1);
+				return charged >= 0 && stage.Battle.gameObject.activeInHierarchy && !units.isEnemyDead && PopupManager.Instance.GetCurrent() == null;
+			}, 6000));
+
+			// a tap on the companion's icon spends its points on its skill, whose effect plays to its end
+			Get<System.Collections.Generic.List<CompanionBattleIcon>>(Get<BattleUI>(stage.Battle, "m_battleUI"), "m_companion_icons")[charged].OnPress();
+			Assert.False(units.IsChargedCompanionSkill(charged));
+			var effect = Get<Transform>(stage.Battle, "m_skill_eff_parent").GetComponentsInChildren<BattleSkillAnimationEff>().Single(_effect => _effect.isEnable);
+			Assert.Equal(StaticTextLoader.GetBattleEffParam(units.GetBattlePartyData().companionActiveStaticSkillDatas[charged].effectId).eff_name, effect.stateName);
+			Assert.True(Engine.RunUntil(() => !effect.isEnable, 300));
 		}
 	}
 }
