@@ -260,7 +260,7 @@ public class GameScreensTests
 			Assert.True(stage.FightUntil(() =>
 			{
 				charged = Enumerable.Range(0, 3).FirstOrDefault(_i => units.IsChargedCompanionSkill(_i), -1);
-				return charged >= 0 && stage.Battle.gameObject.activeInHierarchy && !units.isEnemyDead && PopupManager.Instance.GetCurrent() == null;
+				return charged >= 0 && Get<bool>(stage.Battle, "m_battle_started") && !units.isEnemyDead && PopupManager.Instance.GetCurrent() == null;
 			}, 6000));
 
 			// a tap on the companion's icon spends its points on its skill, whose effect plays to its end
