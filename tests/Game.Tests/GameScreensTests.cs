@@ -313,6 +313,8 @@ public class GameScreensTests
 			var effect = Get<Transform>(stage.Battle, "m_skill_eff_parent").GetComponentsInChildren<BattleSkillAnimationEff>().Single(_effect => _effect.isEnable);
 			Assert.Equal(StaticTextLoader.GetBattleEffParam(units.GetBattlePartyData().companionActiveStaticSkillDatas[charged].effectId).eff_name, effect.stateName);
 			Assert.True(Engine.RunUntil(() => !effect.isEnable, 300));
+			// its timed hits are done and its effect is over: the skill ends
+			Assert.True(Engine.RunUntil(() => Get<System.Collections.Generic.Dictionary<int, int>>(stage.Battle, "m_companion_skill_exec_data").Count == 0, 300));
 		}
 	}
 }

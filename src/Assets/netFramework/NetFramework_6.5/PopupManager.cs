@@ -97,6 +97,7 @@ public class ElapsedTimeCaller
 	public void Update()
 	{
 		int ms = (int)(Time.deltaTime * 1000.0f);
+		var ended_tasks = new List<KeyValuePair<int, Task>>();
 
 		foreach(var pair in m_task_dictionary)
 		{
@@ -134,7 +135,15 @@ public class ElapsedTimeCaller
 				NullCheckUtil.Execute_Action(pair.Value.call_data[i].callback, pair.Key, i);
 				++pair.Value.call_count[i];
 			}
+
+			// ループしない呼び出しが全て済んだら終了
+			pair.Value.ended = pair.Value.call_data.Select((_data, _i) => !_data.is_loop && pair.Value.call_count[_i] > 0).All(_called => _called);
+			if(pair.Value.ended)
+				ended_tasks.Add(pair);
 		}
+
+		foreach(var pair in ended_tasks)
+			NullCheckUtil.Execute_Action(pair.Value.onEnded, pair.Key);
 	}
 
 	/// <summary>
