@@ -37,8 +37,11 @@ public class Scene_Announce : SceneBase
 
 		// 広告の準備（サーバーの広告設定と広告の ID のマスターデータが揃ってから）
 		InterstitialManager.SetUp( root ).Init();
-		if( DB.mAdSetting != null && DB.mAdSetting.movieRateNend > 0 ) NendMovieHelper.Init();
-		if( DB.mAdSetting != null && DB.mAdSetting.movieRateMaio > 0 ) MaioHelper.Init();
+		if( DB.mAdSetting != null )
+		{
+			if( DB.mAdSetting.movieRateNend > 0 ) NendMovieHelper.Init();
+			if( DB.mAdSetting.movieRateMaio > 0 ) MaioHelper.Init();
+		}
 		yield return base.Init();
 	}
 
