@@ -30,9 +30,7 @@ public class BattleContactTests
 		DB.mUserStageProgress = null;
 		Assert.True(_host.RunUntilScene(SceneManager.eScene.Title, 1000));
 		StaticResourcePool.UnLoad_All();
-		Singleton<SceneManager>.Instance.ChangeScene(SceneManager.eScene.Home);
-		Assert.True(_host.RunUntilScene(SceneManager.eScene.Home, 3000));
-		PlayerSteps.CloseHomeInterstitial();
+		PlayerSteps.EnterScene(_host, SceneManager.eScene.Home, 3000);
 		var home = UnityEngine.Object.FindObjectOfType<HomeController>();
 		UnityEngine.Object.FindObjectOfType<HomeUI>().OnPressAdventure();
 		GameScreensTests.TapStageOne(Get<StageSelectUI>(Get<StageSelect>(home, "m_stageSelect"), "m_stageSelectUi"));

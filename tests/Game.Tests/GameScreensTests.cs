@@ -23,9 +23,7 @@ public class GameScreensTests
 	{
 		var host = new GameHost().Start();
 		Assert.True(host.RunUntilScene(SceneManager.eScene.Title, 1000));
-		Singleton<SceneManager>.Instance.ChangeScene(_scene);
-		Assert.True(host.RunUntilScene(_scene, 3000));
-		if (_scene == SceneManager.eScene.Home) PlayerSteps.CloseHomeInterstitial();
+		PlayerSteps.EnterScene(host, _scene, 3000);
 		return host;
 	}
 

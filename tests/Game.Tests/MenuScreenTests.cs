@@ -20,9 +20,7 @@ public class MenuScreenTests
 		Assert.True(host.RunUntilScene(SceneManager.eScene.Title, FRAMES));
 		// the static resource pools outlive an earlier start in this process: the icons they hold went with it
 		StaticResourcePool.UnLoad_All();
-		Singleton<SceneManager>.Instance.ChangeScene(_scene);
-		Assert.True(host.RunUntilScene(_scene, FRAMES));
-		if (_scene == SceneManager.eScene.Home) PlayerSteps.CloseHomeInterstitial();
+		PlayerSteps.EnterScene(host, _scene, FRAMES);
 		return host;
 	}
 
@@ -129,10 +127,7 @@ public class MenuScreenTests
 			Assert.True(Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType<GachaChikinsObj>() == null, FRAMES));
 			gacha.OnPressGachaEffectTap();
 			for (int shown = 0; shown < 10; shown++)
-			{
-				Assert.True(Engine.RunUntil(() => PopupManager.Instance.GetCurrent() != null && PopupManager.Instance.GetCurrent().GetState() == PopupQue.eState.Running, FRAMES));
-				((Popup_JobGet)PopupManager.Instance.GetCurrent().GetPopup()).OnPressClose();
-			}
+				PlayerSteps.RunningPopup<Popup_JobGet>().OnPressClose();
 			Assert.Equal(eggs - host.Server.State.Seed.gachas[0].multiple_price, host.Server.State.GoldEggSum);
 			Assert.True(Engine.RunUntil(() => gacha.GetComponentsInChildren<UIIcon.IconJob>().Length == 10 && PopupManager.Instance.GetCurrent() == null, FRAMES));
 			gacha.OnPressMultipleGachaFinish();

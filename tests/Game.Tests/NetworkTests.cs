@@ -117,8 +117,7 @@ public class NetworkTests
 		using (var host = Boot())
 		{
 			SeedGacha gacha = host.Server.State.Seed.gachas[0];
-			Singleton<SceneManager>.Instance.ChangeScene(SceneManager.eScene.Gacha);
-			Assert.True(host.RunUntilScene(SceneManager.eScene.Gacha, 3000));
+			PlayerSteps.EnterScene(host, SceneManager.eScene.Gacha, 3000);
 			int eggs = host.Server.State.GoldEggSum;
 
 			// the day's first visit offers the movie draw; once it is drawn, the next one is a day away
@@ -156,9 +155,7 @@ public class NetworkTests
 			StaticResourcePool.UnLoad_All();
 			PlayerState s = host.Server.State;
 			SeedStage mapStage = s.Seed.stages.Single(x => x.item_id > 0);
-			Singleton<SceneManager>.Instance.ChangeScene(SceneManager.eScene.Home);
-			Assert.True(host.RunUntilScene(SceneManager.eScene.Home, 3000));
-			PlayerSteps.CloseHomeInterstitial();
+			PlayerSteps.EnterScene(host, SceneManager.eScene.Home, 3000);
 
 			UnityEngine.Object.FindObjectOfType<HomeUI>().OnPressMenu();
 			// the menu HomeController made and wired (the scene's prefab holds an unwired one too)
@@ -220,8 +217,7 @@ public class NetworkTests
 			Assert.Equal(30, Application.targetFrameRate);
 
 			// the settings screen's volume button: the sliders moved, the power saving switched off, closed
-			Singleton<SceneManager>.Instance.ChangeScene(SceneManager.eScene.Settings);
-			Assert.True(host.RunUntilScene(SceneManager.eScene.Settings, 1000));
+			PlayerSteps.EnterScene(host, SceneManager.eScene.Settings, 1000);
 			UnityEngine.Object.FindObjectOfType<SettingContoroller>().OnPressSettingVolume();
 			var sound = PlayerSteps.RunningPopup<Popup_SoundVolume>();
 			sound.transform.Find("m_sliderBGM").GetComponent<UnityEngine.UI.Slider>().value = 0.3f;

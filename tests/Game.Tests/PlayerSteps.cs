@@ -12,10 +12,14 @@ public static class PlayerSteps
 		return (T)PopupManager.Instance.GetCurrent().GetPopup();
 	}
 
-	/// <summary>The first entry to Home opens the sponsored interstitial (the seed's ad settings show it once a run):
-	/// a player closes it with its × before pressing anything on Home. Call it once Home is the scene.</summary>
-	public static void CloseHomeInterstitial()
+	/// <summary>Changes to the scene, as the game's buttons do, and pumps frames until it is current. The first entry
+	/// to Home opens the sponsored interstitial (the seed's ad settings show it once a run): a player closes it with
+	/// its × before pressing anything there.</summary>
+	public static void EnterScene(GameHost _host, SceneManager.eScene _scene, int _maxFrames)
 	{
+		Singleton<SceneManager>.Instance.ChangeScene(_scene);
+		Assert.True(_host.RunUntilScene(_scene, _maxFrames));
+		if (_scene != SceneManager.eScene.Home) return;
 		RunningPopup<Popup_Interstitial>().OnPressClose();
 		Assert.True(Engine.RunUntil(() => PopupManager.Instance.GetCurrent() == null, 300));
 	}

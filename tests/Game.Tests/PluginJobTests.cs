@@ -121,9 +121,7 @@ public class PluginJobTests
 			Environment.SetEnvironmentVariable("GAME_SERVER_URL", server.BaseUrl);
 			host.Start();
 			Assert.True(host.RunUntilScene(SceneManager.eScene.Title, 1000));
-			Singleton<SceneManager>.Instance.ChangeScene(SceneManager.eScene.Home);
-			Assert.True(host.RunUntilScene(SceneManager.eScene.Home, 3000));
-			PlayerSteps.CloseHomeInterstitial();
+			PlayerSteps.EnterScene(host, SceneManager.eScene.Home, 3000);
 			var home = UnityEngine.Object.FindObjectOfType<HomeUI>();
 
 			// each movie's reward popup leads back to the TV, the last one to the inactive popup
