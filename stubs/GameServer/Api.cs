@@ -466,7 +466,8 @@ namespace GameServerStandIn
 		// enemy_state, roulette_result, is_add_enemy, use_items, unix_time
 		//   → progress, asset, user, jobs, units, items.
 		// The enemy at enemy_num (of the added enemies when is_add_enemy is 1) takes enemy_state:
-		// a dead one drops its GP, a scouted one (or a roulette success) joins as a unit.
+		// a dead one drops its GP, a scouted one (or a roulette success) joins as a unit, and a roulette
+		// happening draws one of the seed's happening rewards.
 		private void UpdateStage(Request _request, Answer _answer, int _now)
 		{
 			StageProgress p = RequireProgress();
@@ -502,10 +503,14 @@ namespace GameServerStandIn
 				{
 					results.Add(m_state.Grant(AssetType.Money, 0, enemy.DropGp));
 				}
-				bool scouted = state == EnemyState.ScoutSuccess || state == EnemyState.ScoutItem || roulette == RouletteResult.Success;
+				bool scouted = state == EnemyState.ScoutSuccess || roulette == RouletteResult.Success;
 				if (scouted && enemy.IsScout && !m_state.Units.Contains(data.unit_id))
 				{
 					results.Add(m_state.Grant(AssetType.Unit, data.unit_id, 1));
+				}
+				if (state == EnemyState.ScoutItem && m_state.Seed.happening_rewards.Count > 0)
+				{
+					results.Add(m_state.Grant(m_state.DrawFrom(m_state.Seed.happening_rewards)));
 				}
 			}
 

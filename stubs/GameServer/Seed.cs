@@ -38,6 +38,8 @@ namespace GameServerStandIn
 		public List<SeedPresent> presents = new List<SeedPresent>();
 		public List<SeedTimeBonus> time_bonus = new List<SeedTimeBonus>();
 		public List<SeedWeightedAsset> tv_rewards = new List<SeedWeightedAsset>();
+		// what a roulette happening ("？") gives
+		public List<SeedWeightedAsset> happening_rewards = new List<SeedWeightedAsset>();
 		public List<SeedPureAd> ad_banners = new List<SeedPureAd>();
 		public SeedPureAd ad_interstitial;
 		public SeedRevival revival = new SeedRevival();
@@ -369,11 +371,11 @@ namespace GameServerStandIn
 		public string redirect_url = string.Empty;
 	}
 
-	// HP (in 1/10000) that each revival plan gives back
+	// HP (in 1/10000) that each revival plan gives back: the game revives to half with plan A, to full with B and C
 	public sealed class SeedRevival
 	{
-		public int plan_a_hp = 3000;
-		public int plan_b_hp = 6000;
+		public int plan_a_hp = 5000;
+		public int plan_b_hp = 10000;
 		public int plan_c_hp = 10000;
 	}
 }
