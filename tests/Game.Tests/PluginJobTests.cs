@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
 using GameServerStandIn;
 using UnityEngine;
 using UnityEngine.Purchasing;
@@ -145,6 +146,29 @@ public class PluginJobTests
 			PlayerSteps.RunningPopup<Popup_LuckyChance_TV>().OnPressPlayTv();
 			PlayerSteps.RunningPopup<Popup_ItemGet>();
 			Assert.Equal(1, server.State.TvPlayCount);
+		}
+	}
+
+	[Fact]
+	public void OnHomeTheFooterShowsTheSeedsSponsoredBannerAndATapOpensItsRedirectUrl()
+	{
+		using (var host = new GameHost().Start())
+		{
+			Assert.True(host.RunUntilScene(SceneManager.eScene.Title, 1000));
+			PlayerSteps.EnterScene(host, SceneManager.eScene.Home, 3000);
+			Func<object, string, object> field = (o, name) => o.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(o);
+			var banner = (PureAdBanner)field(BannerManager.Instance, "m_pureAdBanner");
+			Assert.NotNull(banner);
+			var image = (UnityEngine.UI.Image)field(banner, "mImgBanner");
+			var ad = host.Server.State.Seed.ad_banners[0];
+
+			// the seed's rates pick the sponsored banner: the footer shows its first banner's image
+			Assert.True(((GameObject)field(banner, "mParentObj")).activeInHierarchy);
+			Assert.True(Engine.RunUntil(() => image.sprite != null, 100));
+			Assert.Equal("ad_" + ad.id, image.sprite.name);
+
+			banner.OnPressRedirectUrl();
+			Assert.Equal(ad.redirect_url, Application.lastOpenedURL);
 		}
 	}
 

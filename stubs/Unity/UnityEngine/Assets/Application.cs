@@ -1,5 +1,5 @@
 // Stand-in for Unity's Application: the data folder (settable by the start and the tests, by default a
-// folder under the system temp folder), the product's name and platform, OpenURL (logged) and Quit.
+// folder under the system temp folder), the product's name and platform, OpenURL (logged, the last URL kept) and Quit.
 using System;
 using System.IO;
 
@@ -41,8 +41,12 @@ namespace UnityEngine
 
 		public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
 
+		/// <summary>The URL OpenURL was last given; tests read it.</summary>
+		public static string lastOpenedURL { get; private set; }
+
 		public static void OpenURL(string url)
 		{
+			lastOpenedURL = url;
 			Debug.Log("[Application.OpenURL] " + url);
 		}
 
