@@ -9,6 +9,7 @@
 // serialized member of that child's component, after the children are made: a number, a bool, an
 // enum's name, `x, y[, z]` for a vector, text, or `@path/to/child` for that child's object or its
 // component of the member's type; `member` may go into lists and [Serializable] classes (`list[0].field`).
+// A line `path/to/child: inactive` makes that child start inactive, as a prefab holds an object kept hidden.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -34,6 +35,7 @@ namespace UnityEngine
 			var types = new List<Type>();
 			var children = new List<KeyValuePair<string, List<Type>>>();
 			var values = new List<KeyValuePair<int, string>>();
+			var inactive = new List<KeyValuePair<int, string>>();
 			int lineNo = 0;
 			foreach (var raw in File.ReadAllLines(file))
 			{
@@ -42,6 +44,7 @@ namespace UnityEngine
 				if (line.Length == 0 || line.StartsWith("#") || line.StartsWith("//")) continue;
 				if (line.Contains('=')) { values.Add(new KeyValuePair<int, string>(lineNo, line)); continue; }
 				int colon = line.IndexOf(':');
+				if (colon >= 0 && line.Substring(colon + 1).Trim() == "inactive") { inactive.Add(new KeyValuePair<int, string>(lineNo, line.Substring(0, colon).Trim().Trim('/'))); continue; }
 				if (colon >= 0)
 				{
 					var childTypes = new List<Type>();
@@ -67,6 +70,12 @@ namespace UnityEngine
 				AddToChild(root, child.Key, child.Value, state);
 			foreach (var value in values)
 				SetValue(root, value.Value, file, value.Key);
+			foreach (var hidden in inactive)
+			{
+				var t = hidden.Value.Length == 0 ? null : root.transform.Find(hidden.Value);
+				if (t == null) Debug.LogError("Prefab " + file + ":" + hidden.Key + ": no child at " + hidden.Value);
+				else t.gameObject.SetActive(false);
+			}
 			if (state.truncated) Debug.LogWarning("Prefab " + name + ": stopped filling references after " + MaxObjects + " objects");
 			return root;
 		}
