@@ -59,12 +59,15 @@ public class GameScreensTests
 		return Assert.Single(cells);
 	}
 
-	/// <summary>Stage 1 picked in the stage select as a player taps it: the cells of its area, its chapter and
-	/// itself, each alone in its list (stages 2 and 3 stay locked until stage 1 is cleared).</summary>
+	/// <summary>Stage 1 picked in the stage select as a player taps it: the cells of its area, its chapter (which
+	/// reads its id and title) and itself, each alone in its list (stages 2 and 3 stay locked until stage 1 is cleared).</summary>
 	internal static void TapStageOne(StageSelectUI _ui)
 	{
 		TheCell<AreaSelectListCell>(_ui).OnPressSelect();
-		TheCell<ChapterCellView>(_ui).OnPressSelect();
+		var chapter = TheCell<ChapterCellView>(_ui);
+		Assert.Equal("1-1", Get<TMPro.TextMeshProUGUI>(chapter, "m_chapterIdText")?.text);
+		Assert.Equal("はじまりのたまご", Get<TMPro.TextMeshProUGUI>(chapter, "m_chapterTitle")?.text);
+		chapter.OnPressSelect();
 		TheCell<StageCellView>(_ui).OnPressSelect();
 	}
 
