@@ -298,21 +298,25 @@ public class GameScreensTests
 		using (var stage = new StageOne())
 		{
 			var units = Get<BattleUnitParamModel>(stage.Battle, "m_battle_unit_param_model");
-			int charged = -1;
-			Assert.True(stage.FightUntil(() =>
+			// the first skill and a second one, once a companion is charged again
+			for (int press = 0; press < 2; press++)
 			{
-				charged = Enumerable.Range(0, 3).FirstOrDefault(_i => units.IsChargedCompanionSkill(_i), -1);
-				return charged >= 0 && Get<bool>(stage.Battle, "m_battle_started") && !units.isEnemyDead && PopupManager.Instance.GetCurrent() == null;
-			}, 6000));
+				int charged = -1;
+				Assert.True(stage.FightUntil(() =>
+				{
+					charged = Enumerable.Range(0, 3).FirstOrDefault(_i => units.IsChargedCompanionSkill(_i), -1);
+					return charged >= 0 && Get<bool>(stage.Battle, "m_battle_started") && !units.isEnemyDead && PopupManager.Instance.GetCurrent() == null;
+				}, 6000));
 
-			// a tap on the companion's icon spends its points on its skill, whose effect plays to its end
-			Get<System.Collections.Generic.List<CompanionBattleIcon>>(Get<BattleUI>(stage.Battle, "m_battleUI"), "m_companion_icons")[charged].OnPress();
-			Assert.False(units.IsChargedCompanionSkill(charged));
-			var effect = Get<Transform>(stage.Battle, "m_skill_eff_parent").GetComponentsInChildren<BattleSkillAnimationEff>().Single(_effect => _effect.isEnable);
-			Assert.Equal(StaticTextLoader.GetBattleEffParam(units.GetBattlePartyData().companionActiveStaticSkillDatas[charged].effectId).eff_name, effect.stateName);
-			Assert.True(Engine.RunUntil(() => !effect.isEnable, 300));
-			// its timed hits are done and its effect is over: the skill ends
-			Assert.True(Engine.RunUntil(() => Get<System.Collections.Generic.Dictionary<int, int>>(stage.Battle, "m_companion_skill_exec_data").Count == 0, 300));
+				// a tap on the companion's icon spends its points on its skill, whose effect plays to its end
+				Get<System.Collections.Generic.List<CompanionBattleIcon>>(Get<BattleUI>(stage.Battle, "m_battleUI"), "m_companion_icons")[charged].OnPress();
+				Assert.False(units.IsChargedCompanionSkill(charged));
+				var effect = Get<Transform>(stage.Battle, "m_skill_eff_parent").GetComponentsInChildren<BattleSkillAnimationEff>().Single(_effect => _effect.isEnable);
+				Assert.Equal(StaticTextLoader.GetBattleEffParam(units.GetBattlePartyData().companionActiveStaticSkillDatas[charged].effectId).eff_name, effect.stateName);
+				Assert.True(Engine.RunUntil(() => !effect.isEnable, 300));
+				// its timed hits are done and its effect is over: the skill ends
+				Assert.True(Engine.RunUntil(() => Get<System.Collections.Generic.Dictionary<int, int>>(stage.Battle, "m_companion_skill_exec_data").Count == 0, 300));
+			}
 		}
 	}
 }

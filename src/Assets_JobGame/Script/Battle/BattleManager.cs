@@ -1872,10 +1872,10 @@ public class BattleManager : MonoBehaviour
 
     private void OnEndSkill(int _key)
     {
-        var eff_key = NullCheckUtil.GetDataFromDictionary(m_companion_skill_eff_key_data, _key);
-        if (eff_key > 0)
+        var eff_key = _key + 10000;
+        if (m_companion_skill_eff_key_data.ContainsKey(eff_key))
         {
-            m_effectManager.EndEffect((StageEffectManager.eEffType)m_companion_skill_eff_param[_key].battle_eff_type, eff_key);
+            m_effectManager.EndEffect((StageEffectManager.eEffType)m_companion_skill_eff_param[eff_key].battle_eff_type, eff_key);
             m_companion_skill_eff_key_data.Remove(eff_key);
             m_companion_skill_eff_param.Remove(eff_key);
         }
