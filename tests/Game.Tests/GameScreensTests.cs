@@ -19,9 +19,11 @@ public class GameScreensTests
 		throw new MissingFieldException(_owner.GetType().Name, _name);
 	}
 
-	static GameHost StartAt(SceneManager.eScene _scene)
+	static GameHost StartAt(SceneManager.eScene _scene, Action<GameServerStandIn.GameServer> _beforeStart = null)
 	{
-		var host = new GameHost().Start();
+		var host = new GameHost();
+		if (_beforeStart != null) _beforeStart(host.Server);
+		host.Start();
 		Assert.True(host.RunUntilScene(SceneManager.eScene.Title, 1000));
 		PlayerSteps.EnterScene(host, _scene, 3000);
 		return host;
@@ -78,11 +80,11 @@ public class GameScreensTests
 		public bool StageSelectShown;
 		bool m_walking;
 
-		public StageOne()
+		public StageOne(Action<GameServerStandIn.GameServer> _beforeStart = null)
 		{
 			// DB outlives an earlier start in this process: a stage begun there would send the adventure button straight to it
 			DB.mUserStageProgress = null;
-			Host = StartAt(SceneManager.eScene.Home);
+			Host = StartAt(SceneManager.eScene.Home, _beforeStart);
 			var home = UnityEngine.Object.FindObjectOfType<HomeController>();
 			UnityEngine.Object.FindObjectOfType<HomeUI>().OnPressAdventure();
 			var stageSelect = Get<StageSelect>(home, "m_stageSelect");
@@ -289,6 +291,34 @@ public class GameScreensTests
 
 			// the herb's effect plays out, then the walk goes on to the next enemy
 			Assert.True(stage.PlayUntil(() => stage.Battle.gameObject.activeInHierarchy, 1200));
+		}
+	}
+
+	[Fact]
+	public void AHerbUsedUpToItsLimitInABattleIsNoLongerOfferedThereThoughTwoWereHeld()
+	{
+		// the server's item data, in a new version, lets a battle take one herb; the player holds two
+		using (var stage = new StageOne(_server =>
+		{
+			_server.State.Seed.items.Find(_item => _item.id == 1).max_using = 1;
+			_server.State.Seed.data_version++;
+			_server.State.Items[1] = 2;
+		}))
+		{
+			var units = Get<BattleUnitParamModel>(stage.Battle, "m_battle_unit_param_model");
+			var ui = Get<BattleUI>(stage.Battle, "m_battleUI");
+			Assert.True(stage.FightUntil(() => units.partyHp < stage.Battle.GetMaxPartyHp() && Get<bool>(stage.Battle, "m_battle_started") && !units.isEnemyDead && PopupManager.Instance.GetCurrent() == null, 6000));
+
+			// hurt, the player takes the attack and shield items from the battle's list, then a herb, counted apart from them
+			foreach (int itemId in new[] { 3, 2, 1 })
+			{
+				ui.OnPressOpenItem();
+				PlayerSteps.RunningPopup<Popup_ItemList>().GetComponentsInChildren<UIIcon.IconItem>().First(_icon => _icon.initData.itemId == itemId).PressIcon();
+				Get<CustomUButton>(PlayerSteps.RunningPopup<Popup_UseBattleItem>(), "m_okButton").onClick.Invoke();
+				Assert.True(Engine.RunUntil(() => PopupManager.Instance.GetCurrent() == null, 300));
+			}
+			ui.OnPressOpenItem();
+			Assert.DoesNotContain(1, PlayerSteps.RunningPopup<Popup_ItemList>().GetComponentsInChildren<UIIcon.IconItem>().Select(_icon => _icon.initData.itemId));
 		}
 	}
 

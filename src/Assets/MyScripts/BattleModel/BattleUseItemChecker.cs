@@ -78,7 +78,7 @@ public class BattleUseItemChecker : IUseBattleItemCheck
 		List<UserItem> usedItems = null;
 		m_cbGetSumUsedItem.Execute_Func<List<UserItem>>(out usedItems);
 
-		UserItem usedItemData = usedItems.GetDataFromList(itemData.itemId);
+		UserItem usedItemData = usedItems.Find(_item => _item.itemId == itemData.itemId);
 		int personalOwnItemsCount = userItemData == null ? 0 : userItemData.amount;
 		int usedCount = usedItemData == null ? 0 : usedItemData.amount;
 
