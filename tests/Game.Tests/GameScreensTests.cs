@@ -19,9 +19,11 @@ public class GameScreensTests
 		throw new MissingFieldException(_owner.GetType().Name, _name);
 	}
 
-	static GameHost StartAt(SceneManager.eScene _scene)
+	static GameHost StartAt(SceneManager.eScene _scene, Action<GameServerStandIn.GameServer> _beforeStart = null)
 	{
-		var host = new GameHost().Start();
+		var host = new GameHost();
+		if (_beforeStart != null) _beforeStart(host.Server);
+		host.Start();
 		Assert.True(host.RunUntilScene(SceneManager.eScene.Title, 1000));
 		PlayerSteps.EnterScene(host, _scene, 3000);
 		return host;
@@ -81,11 +83,11 @@ public class GameScreensTests
 		public bool StageSelectShown;
 		bool m_walking;
 
-		public StageOne()
+		public StageOne(Action<GameServerStandIn.GameServer> _beforeStart = null)
 		{
 			// DB outlives an earlier start in this process: a stage begun there would send the adventure button straight to it
 			DB.mUserStageProgress = null;
-			Host = StartAt(SceneManager.eScene.Home);
+			Host = StartAt(SceneManager.eScene.Home, _beforeStart);
 			var home = UnityEngine.Object.FindObjectOfType<HomeController>();
 			UnityEngine.Object.FindObjectOfType<HomeUI>().OnPressAdventure();
 			var stageSelect = Get<StageSelect>(home, "m_stageSelect");
@@ -152,9 +154,10 @@ public class GameScreensTests
 
 		public void Dispose()
 		{
-			// a later start in this process finds the pools empty, and DB without the stages a clear opened
+			// a later start in this process finds the pools empty, and DB without the stages a clear opened or the units a scout gained
 			StaticResourcePool.UnLoad_All();
 			DB.mUserStage = null;
+			DB.mUserUnit = null;
 			Host.Dispose();
 		}
 
@@ -296,26 +299,90 @@ public class GameScreensTests
 	}
 
 	[Fact]
+	public void AHerbUsedUpToItsLimitInABattleIsNoLongerOfferedThereThoughTwoWereHeld()
+	{
+		// the server's item data, in a new version, lets a battle take one herb; the player holds two
+		using (var stage = new StageOne(_server =>
+		{
+			_server.State.Seed.items.Find(_item => _item.id == 1).max_using = 1;
+			_server.State.Seed.data_version++;
+			_server.State.Items[1] = 2;
+		}))
+		{
+			var units = Get<BattleUnitParamModel>(stage.Battle, "m_battle_unit_param_model");
+			var ui = Get<BattleUI>(stage.Battle, "m_battleUI");
+			Assert.True(stage.FightUntil(() => units.partyHp < stage.Battle.GetMaxPartyHp() && Get<bool>(stage.Battle, "m_battle_started") && !units.isEnemyDead && PopupManager.Instance.GetCurrent() == null, 6000));
+
+			// hurt, the player takes the attack and shield items from the battle's list, then a herb, counted apart from them
+			foreach (int itemId in new[] { 3, 2, 1 })
+			{
+				ui.OnPressOpenItem();
+				PlayerSteps.RunningPopup<Popup_ItemList>().GetComponentsInChildren<UIIcon.IconItem>().First(_icon => _icon.initData.itemId == itemId).PressIcon();
+				Get<CustomUButton>(PlayerSteps.RunningPopup<Popup_UseBattleItem>(), "m_okButton").onClick.Invoke();
+				Assert.True(Engine.RunUntil(() => PopupManager.Instance.GetCurrent() == null, 300));
+			}
+			ui.OnPressOpenItem();
+			Assert.DoesNotContain(1, PlayerSteps.RunningPopup<Popup_ItemList>().GetComponentsInChildren<UIIcon.IconItem>().Select(_icon => _icon.initData.itemId));
+		}
+	}
+
+	[Fact]
+	public void AScoutThatSucceedsShowsTheUnitGainedAndAYesToThePartyPutsItIntoTheDeck()
+	{
+		using (var stage = new StageOne())
+		{
+			// the first enemy beaten, the player takes the chance to scout it
+			BattleScoutChanceUI chance = null;
+			Assert.True(stage.FightUntil(() => (chance = stage.Battle.GetComponentInChildren<BattleScoutChanceUI>()) != null, 6000));
+			var roulette = Get<RouletteManager>(UnityEngine.Object.FindObjectOfType<Scene_MainGame>(), "rouletteManager");
+			Assert.True(Engine.RunUntil(() => { Get<SelectView>(chance, "m_selectView").OnPressYes(); return roulette.gameObject.activeInHierarchy; }, 600));
+
+			// a tap sets the wheel turning, the next stops it while its pointer is on the success (as the wheel reads where it stops)
+			var wheel = Get<RouletteViewCircle>(roulette, "m_roulette");
+			var screen = Get<RouletteViewUI>(roulette, "m_roulette_ui");
+			Assert.True(Engine.RunUntil(() => { screen.OnPressScreen(); return wheel.getRouletteState != RouletteViewCircle.eRouletteState.StartWait; }, 600));
+			var resultAt = typeof(RouletteViewCircle).GetMethod("GetResult", BindingFlags.Instance | BindingFlags.NonPublic);
+			Assert.True(Engine.RunUntil(() => wheel.getRouletteState == RouletteViewCircle.eRouletteState.Roaring
+				&& (RouletteViewCircle.eRouletteResult)resultAt.Invoke(wheel, new object[] { Get<float>(wheel, "normalize") }) == RouletteViewCircle.eRouletteResult.Success, 600));
+			screen.OnPressScreen();
+
+			// the unit gained is shown, then the view that gets it, whose return asks to put it into the party
+			var shown = Get<RouletteResultEff>(roulette, "m_rouletteSuccessEff");
+			Assert.True(Engine.RunUntil(() => shown.gameObject.activeSelf && shown.getAnimator.GetCurrentAnimatorStateInfo(0).IsName("Roulette_Success"), 600));
+			var got = Get<RouletteResultSuccessConfirm>(roulette, "m_rouletteResultSuccessConfirm");
+			Assert.True(Engine.RunUntil(() => got.gameObject.activeSelf && !got.lockInput, 600));
+			Assert.Contains(1004, stage.Host.Server.State.Units);
+			got.OnPressReturn();
+			Get<CustomUButton>(PlayerSteps.RunningPopup<Popup_Common>(), "m_okButton").onClick.Invoke();
+			Assert.Equal(new[] { 1001, 1002, 1003, 1004 }, DB.GetDeckUnitIds());
+		}
+	}
+
+	[Fact]
 	public void OrbsDroppedByHitsChargeACompanionWhoseSkillThenFires()
 	{
 		using (var stage = new StageOne())
 		{
 			var units = Get<BattleUnitParamModel>(stage.Battle, "m_battle_unit_param_model");
-			int charged = -1;
-			Assert.True(stage.FightUntil(() =>
+			// the first skill and a second one, once a companion is charged again
+			for (int press = 0; press < 2; press++)
 			{
-				charged = Enumerable.Range(0, 3).FirstOrDefault(_i => units.IsChargedCompanionSkill(_i), -1);
-				return charged >= 0 && Get<bool>(stage.Battle, "m_battle_started") && !units.isEnemyDead && PopupManager.Instance.GetCurrent() == null;
-			}, 6000));
+				int charged = -1;
+				Assert.True(stage.FightUntil(() =>
+				{
+					charged = Enumerable.Range(0, 3).FirstOrDefault(_i => units.IsChargedCompanionSkill(_i), -1);
+					return charged >= 0 && Get<bool>(stage.Battle, "m_battle_started") && !units.isEnemyDead && PopupManager.Instance.GetCurrent() == null;
+				}, 6000));
 
-			// a tap on the companion's icon spends its points on its skill, whose effect plays to its end
-			Get<System.Collections.Generic.List<CompanionBattleIcon>>(Get<BattleUI>(stage.Battle, "m_battleUI"), "m_companion_icons")[charged].OnPress();
-			Assert.False(units.IsChargedCompanionSkill(charged));
-			var effect = Get<Transform>(stage.Battle, "m_skill_eff_parent").GetComponentsInChildren<BattleSkillAnimationEff>().Single(_effect => _effect.isEnable);
-			Assert.Equal(StaticTextLoader.GetBattleEffParam(units.GetBattlePartyData().companionActiveStaticSkillDatas[charged].effectId).eff_name, effect.stateName);
-			Assert.True(Engine.RunUntil(() => !effect.isEnable, 300));
-			// its timed hits are done and its effect is over: the skill ends
-			Assert.True(Engine.RunUntil(() => Get<System.Collections.Generic.Dictionary<int, int>>(stage.Battle, "m_companion_skill_exec_data").Count == 0, 300));
+				// a tap on the companion's icon spends its points on its skill, whose effect plays to its end
+				Get<System.Collections.Generic.List<CompanionBattleIcon>>(Get<BattleUI>(stage.Battle, "m_battleUI"), "m_companion_icons")[charged].OnPress();
+				Assert.False(units.IsChargedCompanionSkill(charged));
+				var effect = Get<Transform>(stage.Battle, "m_skill_eff_parent").GetComponentsInChildren<BattleSkillAnimationEff>().Single(_effect => _effect.isEnable);
+				Assert.Equal(StaticTextLoader.GetBattleEffParam(units.GetBattlePartyData().companionActiveStaticSkillDatas[charged].effectId).eff_name, effect.stateName);
+				Assert.True(Engine.RunUntil(() => !effect.isEnable, 300));
+				// its timed hits are done and its effect is over: the skill ends
+				Assert.True(Engine.RunUntil(() => Get<System.Collections.Generic.Dictionary<int, int>>(stage.Battle, "m_companion_skill_exec_data").Count == 0, 300));
+			}
 		}
 	}
 }
