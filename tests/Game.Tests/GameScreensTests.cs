@@ -9,7 +9,7 @@ using Xunit;
 public class GameScreensTests
 {
 	/// <summary>A private field of a screen's object, as the prefab wires it.</summary>
-	static T Get<T>(object _owner, string _name)
+	internal static T Get<T>(object _owner, string _name)
 	{
 		for (var t = _owner.GetType(); t != null; t = t.BaseType)
 		{

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Reflection;
 using GameServerStandIn;
 using UnityEngine;
 using UnityEngine.Purchasing;
@@ -156,14 +155,13 @@ public class PluginJobTests
 		{
 			Assert.True(host.RunUntilScene(SceneManager.eScene.Title, 1000));
 			PlayerSteps.EnterScene(host, SceneManager.eScene.Home, 3000);
-			Func<object, string, object> field = (o, name) => o.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(o);
-			var banner = (PureAdBanner)field(BannerManager.Instance, "m_pureAdBanner");
+			var banner = GameScreensTests.Get<PureAdBanner>(BannerManager.Instance, "m_pureAdBanner");
 			Assert.NotNull(banner);
-			var image = (UnityEngine.UI.Image)field(banner, "mImgBanner");
+			var image = GameScreensTests.Get<UnityEngine.UI.Image>(banner, "mImgBanner");
 			var ad = host.Server.State.Seed.ad_banners[0];
 
 			// the seed's rates pick the sponsored banner: the footer shows its first banner's image
-			Assert.True(((GameObject)field(banner, "mParentObj")).activeInHierarchy);
+			Assert.True(GameScreensTests.Get<GameObject>(banner, "mParentObj").activeInHierarchy);
 			Assert.True(Engine.RunUntil(() => image.sprite != null, 100));
 			Assert.Equal("ad_" + ad.id, image.sprite.name);
 
