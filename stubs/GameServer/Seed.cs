@@ -192,7 +192,7 @@ namespace GameServerStandIn
 		// enemy ids among enemy_ids that are bosses (none given: the last one)
 		public List<int> boss_enemy_ids;
 		public List<SeedBox> boxes = new List<SeedBox>();
-		// granted on the first clear
+		// granted on the first clear; items, as finish_stage answers with the user's stages and items alone
 		public List<SeedAsset> first_clear_rewards = new List<SeedAsset>();
 		// granted on every clear
 		public List<SeedAsset> clear_rewards = new List<SeedAsset>();

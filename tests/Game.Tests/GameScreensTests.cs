@@ -299,30 +299,46 @@ public class GameScreensTests
 	}
 
 	[Fact]
-	public void AHerbUsedUpToItsLimitInABattleIsNoLongerOfferedThereThoughTwoWereHeld()
+	public void AHerbUsedInABattleLeavesOneOfTwoToOfferAndAnAttackItemUsedUpToItsLimitIsNoLongerOfferedThoughTwoWereHeld()
 	{
-		// the server's item data, in a new version, lets a battle take one herb; the player holds two
+		// the player holds two herbs (a battle may take three) and two attack items (a battle may take one); the server's
+		// enemy data, in a new version, makes the first enemy hit hard
 		using (var stage = new StageOne(_server =>
 		{
-			_server.State.Seed.items.Find(_item => _item.id == 1).max_using = 1;
+			_server.State.Seed.enemies.Find(_enemy => _enemy.id == 1).atk = 100;
 			_server.State.Seed.data_version++;
 			_server.State.Items[1] = 2;
+			_server.State.Items[3] = 2;
 		}))
 		{
 			var units = Get<BattleUnitParamModel>(stage.Battle, "m_battle_unit_param_model");
 			var ui = Get<BattleUI>(stage.Battle, "m_battleUI");
-			Assert.True(stage.FightUntil(() => units.partyHp < stage.Battle.GetMaxPartyHp() && Get<bool>(stage.Battle, "m_battle_started") && !units.isEnemyDead && PopupManager.Instance.GetCurrent() == null, 6000));
-
-			// hurt, the player takes the attack and shield items from the battle's list, then a herb, counted apart from them
-			foreach (int itemId in new[] { 3, 2, 1 })
+			Assert.True(stage.FightUntil(() => units.partyHp < stage.Battle.GetMaxPartyHp() - 60 && Get<bool>(stage.Battle, "m_battle_started") && !units.isEnemyDead && PopupManager.Instance.GetCurrent() == null, 6000));
+			Func<UIIcon.IconItem[]> listed = () => PlayerSteps.RunningPopup<Popup_ItemList>().GetComponentsInChildren<UIIcon.IconItem>();
+			Action useIt = () =>
 			{
-				ui.OnPressOpenItem();
-				PlayerSteps.RunningPopup<Popup_ItemList>().GetComponentsInChildren<UIIcon.IconItem>().First(_icon => _icon.initData.itemId == itemId).PressIcon();
 				Get<CustomUButton>(PlayerSteps.RunningPopup<Popup_UseBattleItem>(), "m_okButton").onClick.Invoke();
 				Assert.True(Engine.RunUntil(() => PopupManager.Instance.GetCurrent() == null, 300));
-			}
+			};
+
+			// badly hurt, the player takes a herb from the battle's list: one is left, so the list and the popup's + offer one at most
 			ui.OnPressOpenItem();
-			Assert.DoesNotContain(1, PlayerSteps.RunningPopup<Popup_ItemList>().GetComponentsInChildren<UIIcon.IconItem>().Select(_icon => _icon.initData.itemId));
+			listed().First(_icon => _icon.initData.itemId == 1).PressIcon();
+			useIt();
+			ui.OnPressOpenItem();
+			var herb = listed().First(_icon => _icon.initData.itemId == 1);
+			Assert.Equal(1, herb.initData.itemCount);
+			herb.PressIcon();
+			var popup = PlayerSteps.RunningPopup<Popup_UseBattleItem>();
+			Get<CustomUButton>(popup, "m_addButton").onClick.Invoke();
+			Assert.Equal(1, popup.UseCount);
+			Get<CustomUButton>(popup, "m_cancelButton").onClick.Invoke();
+
+			// back on the list, the attack item is taken, and then no longer offered
+			listed().First(_icon => _icon.initData.itemId == 3).PressIcon();
+			useIt();
+			ui.OnPressOpenItem();
+			Assert.DoesNotContain(3, listed().Select(_icon => _icon.initData.itemId));
 		}
 	}
 

@@ -94,7 +94,7 @@ public class BattleUseItemChecker : IUseBattleItemCheck
 			・つなぎの計算で意味不明な数になるので、計算前に「使用可能個数」を割り出してから計算を行う
 		 */
 		int maxUsingDif = itemData.maxUsing - usedCount;
-		int itemCountLimitUsed = itemData.maxUsing <= 0 ? remainderItem : Mathf.Max(0, Mathf.Min(personalOwnItemsCount, maxUsingDif));
+		int itemCountLimitUsed = itemData.maxUsing <= 0 ? remainderItem : Mathf.Max(0, Mathf.Min(remainderItem, maxUsingDif));
 
 		switch (itemData.useCategory)
 		{

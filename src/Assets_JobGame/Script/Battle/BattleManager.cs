@@ -1990,7 +1990,7 @@ public class BattleManager : MonoBehaviour
 
             var remain_item_count = Mathf.Max(0, user_item_count - used_item_count);
             var remain_maximum_count = item.maxUsing - used_item_count;
-            var maximum_item_count = item.maxUsing <= 0 ? remain_item_count : Mathf.Max(0, Mathf.Min(user_item_count, remain_maximum_count));
+            var maximum_item_count = item.maxUsing <= 0 ? remain_item_count : Mathf.Max(0, Mathf.Min(remain_item_count, remain_maximum_count));
             if (maximum_item_count <= 0)
                 continue;
 
