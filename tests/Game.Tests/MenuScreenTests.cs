@@ -28,7 +28,6 @@ public class MenuScreenTests
 	[InlineData(SceneManager.eScene.Home, typeof(HomeController))]
 	[InlineData(SceneManager.eScene.Gacha, typeof(GachaController))]
 	[InlineData(SceneManager.eScene.Item, typeof(ItemController))]
-	[InlineData(SceneManager.eScene.Book, typeof(BookContoroller))]
 	[InlineData(SceneManager.eScene.Shop, typeof(ShopController))]
 	[InlineData(SceneManager.eScene.Settings, typeof(SettingContoroller))]
 	public void EachMenuScreenIsReachedFromTheTitleWithItsController(SceneManager.eScene _scene, Type _controller)
@@ -39,6 +38,22 @@ public class MenuScreenTests
 			Assert.NotNull(controller);
 			Assert.True(controller.gameObject.activeInHierarchy);
 			Assert.Equal(_scene.ToString(), controller.GetComponentInParent<SceneBase>().name.Replace("(Clone)", ""));
+		}
+	}
+
+	[Fact]
+	public void TheBookIsReachedFromTheTitleAndItsRowsShowOnlyTheIconsOfTheUnitsItLists()
+	{
+		using (GoTo(SceneManager.eScene.Book))
+		{
+			var book = UnityEngine.Object.FindObjectOfType<BookContoroller>();
+			Assert.True(book.gameObject.activeInHierarchy);
+			Assert.True(Engine.RunUntil(() => book.GetComponentsInChildren<BookUnitScrollCell>().Length > 0, FRAMES));
+
+			// row by row, the icons shown are the listed units, each once: no blank icon beside them
+			var shown = book.GetComponentsInChildren<BookUnitScrollCell>().SelectMany(_row => _row.GetComponentsInChildren<BookUnitIcon>());
+			var listed = GameScreensTests.Get<System.Collections.Generic.List<GameData.UnitData>>(book, "m_viewUnitDatas");
+			Assert.Equal(listed.Select(_unit => _unit.unitId), shown.Select(_icon => _icon.GetUnitId));
 		}
 	}
 

@@ -149,7 +149,7 @@ public class PluginJobTests
 	}
 
 	[Fact]
-	public void OnHomeTheFooterShowsTheSeedsSponsoredBannerAndATapOpensItsRedirectUrl()
+	public void OnHomeTheFooterShowsTheSeedsSponsoredBannerWhoseTapOpensItsRedirectUrlAndTheOpeningHidesIt()
 	{
 		using (var host = new GameHost().Start())
 		{
@@ -165,8 +165,14 @@ public class PluginJobTests
 			Assert.True(Engine.RunUntil(() => image.sprite != null, 100));
 			Assert.Equal("ad_" + ad.id, image.sprite.name);
 
+			Assert.True(image.gameObject.activeInHierarchy);
+
 			banner.OnPressRedirectUrl();
 			Assert.Equal(ad.redirect_url, Application.lastOpenedURL);
+
+			// a screen that hides the footer hides the banner's image with it
+			PlayerSteps.EnterScene(host, SceneManager.eScene.Opening, 3000);
+			Assert.False(image.gameObject.activeInHierarchy);
 		}
 	}
 
