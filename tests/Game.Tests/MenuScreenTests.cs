@@ -69,8 +69,17 @@ public class MenuScreenTests
 			home.transform.Find("menu_ui_canvas").GetComponentInChildren<MenuUIView>().OnPressGift();
 
 			var box = PlayerSteps.RunningPopup<Popup_Notice>();
-			Assert.True(box.transform.Find("m_presentTab").GetComponent<UnityEngine.UI.Toggle>().isOn);
+			var presentTab = box.transform.Find("m_presentTab").GetComponent<UnityEngine.UI.Toggle>();
+			var noticeTab = box.transform.Find("m_noticeTab").GetComponent<UnityEngine.UI.Toggle>();
+			Func<Popup_Notice.eTabType[]> shown = () => box.GetComponentsInChildren<NoticeContent>().Where(_row => _row.gameObject.activeInHierarchy).Select(_row => _row.tabType).Distinct().ToArray();
+			Assert.True(presentTab.isOn);
+			Assert.Equal(new[] { Popup_Notice.eTabType.Present }, shown());
 			Assert.False(home.isDisableTouch);
+
+			// a click on the notice tab shows only the notices, and turns the present tab off
+			noticeTab.OnPointerClick(null);
+			Assert.Equal(new[] { Popup_Notice.eTabType.Notice }, shown());
+			Assert.False(presentTab.isOn);
 		}
 	}
 

@@ -1,7 +1,11 @@
 // Stand-in for Unity's UnityEngine.Events (UnityAction, UnityEventBase, UnityEvent, UnityEvent<T0>):
-// runtime listeners only, kept out of serialization so a cloned object starts with none, as in Unity.
+// runtime listeners, kept out of serialization so a cloned object starts with none, as in Unity; and the
+// listeners a prefab holds (a target's method with an object argument), serialized so a clone keeps them
+// pointing at its own objects. Those are called first.
 using System;
 using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
 
 namespace UnityEngine.Events
 {
@@ -12,6 +16,7 @@ namespace UnityEngine.Events
 	public abstract class UnityEventBase
 	{
 		[NonSerialized] List<Delegate> m_Calls;
+		[SerializeField] List<PersistentCall> m_PersistentCalls = new List<PersistentCall>();
 
 		List<Delegate> Calls { get { return m_Calls ?? (m_Calls = new List<Delegate>()); } }
 
@@ -24,6 +29,24 @@ namespace UnityEngine.Events
 		{
 			if (call == null) return;
 			Calls.RemoveAll(d => d.Equals(call));
+		}
+
+		/// <summary>A listener the prefab holds: `method` of `target`, called with `argument`.</summary>
+		internal void AddPersistentCall(Object target, string method, Object argument)
+		{
+			m_PersistentCalls.Add(new PersistentCall { m_Target = target, m_MethodName = method, m_ObjectArgument = argument });
+		}
+
+		/// <summary>Calls the prefab's listeners; one whose target was destroyed is skipped.</summary>
+		protected void InvokePersistent()
+		{
+			if (m_PersistentCalls == null) return;
+			foreach (var call in m_PersistentCalls.ToArray())
+			{
+				if (call.m_Target == null) continue;
+				var method = call.m_Target.GetType().GetMethods().First(m => m.Name == call.m_MethodName && m.GetParameters().Length == 1);
+				method.Invoke(call.m_Target, BindingFlags.DoNotWrapExceptions, null, new object[] { call.m_ObjectArgument }, null);
+			}
 		}
 
 		/// <summary>Removes every listener added from code.</summary>
@@ -49,6 +72,7 @@ namespace UnityEngine.Events
 
 		public void Invoke()
 		{
+			InvokePersistent();
 			foreach (var d in Snapshot()) ((UnityAction)d)();
 		}
 	}
@@ -63,7 +87,16 @@ namespace UnityEngine.Events
 
 		public void Invoke(T0 arg0)
 		{
+			InvokePersistent();
 			foreach (var d in Snapshot()) ((UnityAction<T0>)d)(arg0);
 		}
+	}
+
+	[Serializable]
+	class PersistentCall
+	{
+		[SerializeField] internal Object m_Target;
+		[SerializeField] internal string m_MethodName;
+		[SerializeField] internal Object m_ObjectArgument;
 	}
 }

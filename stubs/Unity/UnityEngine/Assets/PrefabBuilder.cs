@@ -10,6 +10,8 @@
 // enum's name, `x, y[, z]` for a vector, text, or `@path/to/child` for that child's object or its
 // component of the member's type; `member` may go into lists and [Serializable] classes (`list[0].field`).
 // A line `path/to/child: inactive` makes that child start inactive, as a prefab holds an object kept hidden.
+// A line `path/to/child: Type.event += path/to/target: Type.Method(@path/to/child)` (no path for the root) adds
+// a listener the prefab holds to that event: the target component's method, called with that object.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -128,7 +130,8 @@ namespace UnityEngine
 		static void SetValue(GameObject root, string line, string file, int lineNo)
 		{
 			int eq = line.IndexOf('=');
-			var left = line.Substring(0, eq).Trim();
+			bool listener = eq > 0 && line[eq - 1] == '+';
+			var left = line.Substring(0, listener ? eq - 1 : eq).Trim();
 			var text = line.Substring(eq + 1).Trim();
 			int colon = left.IndexOf(':');
 			var path = colon < 0 ? "" : left.Substring(0, colon).Trim().Trim('/');
@@ -154,6 +157,7 @@ namespace UnityEngine
 				bool last = i == parts.Length - 1;
 				if (index < 0)
 				{
+					if (last && listener) { AddListener(root, f.GetValue(target) as Events.UnityEventBase, text, where); return; }
 					if (last) { SetMember(root, ft, text, where, v => f.SetValue(target, v)); return; }
 					var inner = f.GetValue(target);
 					if (inner == null) f.SetValue(target, inner = UnitySerialization.NewInstance(ft));
@@ -178,6 +182,21 @@ namespace UnityEngine
 				if (list[index] == null) list[index] = UnitySerialization.NewInstance(et);
 				target = list[index];
 			}
+		}
+
+		/// <summary>`path: Type.Method(@arg)` added to `ev` as a listener the prefab holds.</summary>
+		static void AddListener(GameObject root, Events.UnityEventBase ev, string text, string where)
+		{
+			int colon = text.IndexOf(':'), open = text.IndexOf('('), dot = text.LastIndexOf('.', open);
+			var path = colon < 0 ? "" : text.Substring(0, colon).Trim().Trim('/');
+			var owner = path.Length == 0 ? root.transform : root.transform.Find(path);
+			var type = FindType(text.Substring(colon + 1, dot - colon - 1).Trim());
+			var target = owner == null || type == null ? null : owner.gameObject.GetComponent(type);
+			var name = text.Substring(dot + 1, open - dot - 1).Trim();
+			var method = target == null ? null : type.GetMethods().FirstOrDefault(m => m.Name == name && m.GetParameters().Length == 1);
+			if (ev == null || method == null) { Debug.LogError(where + "no event, or no method " + text); return; }
+			var arg = text.Substring(open + 1, text.LastIndexOf(')') - open - 1);
+			SetMember(root, method.GetParameters()[0].ParameterType, arg, where, v => ev.AddPersistentCall(target, name, (Object)v));
 		}
 
 		/// <summary>The value written for a member of type `type`, handed to `set`.</summary>
