@@ -154,10 +154,13 @@ public class GameScreensTests
 
 		public void Dispose()
 		{
-			// a later start in this process finds the pools empty, and DB without the stages a clear opened or the units a scout gained
+			// a later start in this process finds the pools empty, DB without the stages a clear opened or the units a scout gained,
+			// and the save file (its folder is kept from the first start) without the deck a party change wrote
 			StaticResourcePool.UnLoad_All();
 			DB.mUserStage = null;
 			DB.mUserUnit = null;
+			SaveDataManager.Set_DeckData(null);
+			SaveDataManager.WriteSettingData();
 			Host.Dispose();
 		}
 
@@ -342,35 +345,62 @@ public class GameScreensTests
 		}
 	}
 
+	/// <summary>The first enemy beaten, the player takes the chance to scout it and stops the wheel on the success:
+	/// the unit gained is shown, then the view that gets it, which is returned once it takes input.</summary>
+	static RouletteResultSuccessConfirm ScoutTheFirstEnemy(StageOne _stage)
+	{
+		BattleScoutChanceUI chance = null;
+		Assert.True(_stage.FightUntil(() => (chance = _stage.Battle.GetComponentInChildren<BattleScoutChanceUI>()) != null, 6000));
+		var roulette = Get<RouletteManager>(UnityEngine.Object.FindObjectOfType<Scene_MainGame>(), "rouletteManager");
+		Assert.True(Engine.RunUntil(() => { Get<SelectView>(chance, "m_selectView").OnPressYes(); return roulette.gameObject.activeInHierarchy; }, 600));
+
+		// a tap sets the wheel turning, the next stops it while its pointer is on the success (as the wheel reads where it stops)
+		var wheel = Get<RouletteViewCircle>(roulette, "m_roulette");
+		var screen = Get<RouletteViewUI>(roulette, "m_roulette_ui");
+		Assert.True(Engine.RunUntil(() => { screen.OnPressScreen(); return wheel.getRouletteState != RouletteViewCircle.eRouletteState.StartWait; }, 600));
+		var resultAt = typeof(RouletteViewCircle).GetMethod("GetResult", BindingFlags.Instance | BindingFlags.NonPublic);
+		Assert.True(Engine.RunUntil(() => wheel.getRouletteState == RouletteViewCircle.eRouletteState.Roaring
+			&& (RouletteViewCircle.eRouletteResult)resultAt.Invoke(wheel, new object[] { Get<float>(wheel, "normalize") }) == RouletteViewCircle.eRouletteResult.Success, 600));
+		screen.OnPressScreen();
+
+		// the unit gained is shown, then the view that gets it
+		var shown = Get<RouletteResultEff>(roulette, "m_rouletteSuccessEff");
+		Assert.True(Engine.RunUntil(() => shown.gameObject.activeSelf && shown.getAnimator.GetCurrentAnimatorStateInfo(0).IsName("Roulette_Success"), 600));
+		var got = Get<RouletteResultSuccessConfirm>(roulette, "m_rouletteResultSuccessConfirm");
+		Assert.True(Engine.RunUntil(() => got.gameObject.activeSelf && !got.lockInput, 600));
+		return got;
+	}
+
 	[Fact]
 	public void AScoutThatSucceedsShowsTheUnitGainedAndAYesToThePartyPutsItIntoTheDeck()
 	{
 		using (var stage = new StageOne())
 		{
-			// the first enemy beaten, the player takes the chance to scout it
-			BattleScoutChanceUI chance = null;
-			Assert.True(stage.FightUntil(() => (chance = stage.Battle.GetComponentInChildren<BattleScoutChanceUI>()) != null, 6000));
-			var roulette = Get<RouletteManager>(UnityEngine.Object.FindObjectOfType<Scene_MainGame>(), "rouletteManager");
-			Assert.True(Engine.RunUntil(() => { Get<SelectView>(chance, "m_selectView").OnPressYes(); return roulette.gameObject.activeInHierarchy; }, 600));
-
-			// a tap sets the wheel turning, the next stops it while its pointer is on the success (as the wheel reads where it stops)
-			var wheel = Get<RouletteViewCircle>(roulette, "m_roulette");
-			var screen = Get<RouletteViewUI>(roulette, "m_roulette_ui");
-			Assert.True(Engine.RunUntil(() => { screen.OnPressScreen(); return wheel.getRouletteState != RouletteViewCircle.eRouletteState.StartWait; }, 600));
-			var resultAt = typeof(RouletteViewCircle).GetMethod("GetResult", BindingFlags.Instance | BindingFlags.NonPublic);
-			Assert.True(Engine.RunUntil(() => wheel.getRouletteState == RouletteViewCircle.eRouletteState.Roaring
-				&& (RouletteViewCircle.eRouletteResult)resultAt.Invoke(wheel, new object[] { Get<float>(wheel, "normalize") }) == RouletteViewCircle.eRouletteResult.Success, 600));
-			screen.OnPressScreen();
-
-			// the unit gained is shown, then the view that gets it, whose return asks to put it into the party
-			var shown = Get<RouletteResultEff>(roulette, "m_rouletteSuccessEff");
-			Assert.True(Engine.RunUntil(() => shown.gameObject.activeSelf && shown.getAnimator.GetCurrentAnimatorStateInfo(0).IsName("Roulette_Success"), 600));
-			var got = Get<RouletteResultSuccessConfirm>(roulette, "m_rouletteResultSuccessConfirm");
-			Assert.True(Engine.RunUntil(() => got.gameObject.activeSelf && !got.lockInput, 600));
+			var got = ScoutTheFirstEnemy(stage);
 			Assert.Contains(1004, stage.Host.Server.State.Units);
+			// its return asks to put the unit into the party
 			got.OnPressReturn();
 			Get<CustomUButton>(PlayerSteps.RunningPopup<Popup_Common>(), "m_okButton").onClick.Invoke();
 			Assert.Equal(new[] { 1001, 1002, 1003, 1004 }, DB.GetDeckUnitIds());
+		}
+	}
+
+	[Fact]
+	public void WithAFullPartyAScoutedUnitsTeamButtonOpensThePartyChangeWhoseCloseLeadsBackToTheField()
+	{
+		// the party is full when the first enemy's unit is gained
+		using (var stage = new StageOne(_server =>
+		{
+			_server.State.Units.Add(1005);
+			_server.State.DeckUnitIds = new[] { 1001, 1002, 1003, 1005 };
+		}))
+		{
+			var got = ScoutTheFirstEnemy(stage);
+			got.OnPressChangeDeck();
+			PlayerSteps.RunningPopup<Popup_PartyChange>().OnPressClose();
+			Assert.True(Engine.RunUntil(() => PopupManager.Instance.GetCurrent() == null, 600));
+			got.OnPressReturn();
+			Assert.True(stage.PlayUntil(() => stage.Field.gameObject.activeInHierarchy && !stage.Field.isDisableTouch, 3000));
 		}
 	}
 
