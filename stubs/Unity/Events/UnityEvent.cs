@@ -44,7 +44,7 @@ namespace UnityEngine.Events
 			foreach (var call in m_PersistentCalls.ToArray())
 			{
 				if (call.m_Target == null) continue;
-				var method = call.m_Target.GetType().GetMethods().First(m => m.Name == call.m_MethodName && m.GetParameters().Length == 1);
+				var method = PersistentCall.MethodOf(call.m_Target.GetType(), call.m_MethodName);
 				method.Invoke(call.m_Target, BindingFlags.DoNotWrapExceptions, null, new object[] { call.m_ObjectArgument }, null);
 			}
 		}
@@ -98,5 +98,11 @@ namespace UnityEngine.Events
 		[SerializeField] internal Object m_Target;
 		[SerializeField] internal string m_MethodName;
 		[SerializeField] internal Object m_ObjectArgument;
+
+		/// <summary>The public method of that name that takes one argument.</summary>
+		internal static MethodInfo MethodOf(Type type, string name)
+		{
+			return type.GetMethods().FirstOrDefault(m => m.Name == name && m.GetParameters().Length == 1);
+		}
 	}
 }

@@ -133,14 +133,10 @@ namespace UnityEngine
 			bool listener = eq > 0 && line[eq - 1] == '+';
 			var left = line.Substring(0, listener ? eq - 1 : eq).Trim();
 			var text = line.Substring(eq + 1).Trim();
-			int colon = left.IndexOf(':');
-			var path = colon < 0 ? "" : left.Substring(0, colon).Trim().Trim('/');
-			var parts = left.Substring(colon + 1).Trim().Split('.');
 			string where = "Prefab " + file + ":" + lineNo + ": ";
-			var owner = path.Length == 0 ? root.transform : root.transform.Find(path);
-			var type = parts.Length < 2 ? null : FindType(parts[0].Trim());
-			object target = owner == null || type == null ? null : owner.gameObject.GetComponent(type);
-			if (target == null) { Debug.LogError(where + "no component " + parts[0] + " at " + path); return; }
+			string[] parts;
+			object target = ComponentAt(root, left, where, out parts);
+			if (target == null) return;
 			for (int i = 1; i < parts.Length; i++)
 			{
 				var name = parts[i].Trim();
@@ -184,16 +180,28 @@ namespace UnityEngine
 			}
 		}
 
+		/// <summary>`path: Type.member…` (no path for the root): the child's component of that type, and the parts after the path.</summary>
+		static Component ComponentAt(GameObject root, string left, string where, out string[] parts)
+		{
+			int colon = left.IndexOf(':');
+			var path = colon < 0 ? "" : left.Substring(0, colon).Trim().Trim('/');
+			parts = left.Substring(colon + 1).Trim().Split('.');
+			var owner = path.Length == 0 ? root.transform : root.transform.Find(path);
+			var type = parts.Length < 2 ? null : FindType(parts[0].Trim());
+			var component = owner == null || type == null ? null : owner.gameObject.GetComponent(type);
+			if (component == null) Debug.LogError(where + "no component " + parts[0] + " at " + path);
+			return component;
+		}
+
 		/// <summary>`path: Type.Method(@arg)` added to `ev` as a listener the prefab holds.</summary>
 		static void AddListener(GameObject root, Events.UnityEventBase ev, string text, string where)
 		{
-			int colon = text.IndexOf(':'), open = text.IndexOf('('), dot = text.LastIndexOf('.', open);
-			var path = colon < 0 ? "" : text.Substring(0, colon).Trim().Trim('/');
-			var owner = path.Length == 0 ? root.transform : root.transform.Find(path);
-			var type = FindType(text.Substring(colon + 1, dot - colon - 1).Trim());
-			var target = owner == null || type == null ? null : owner.gameObject.GetComponent(type);
-			var name = text.Substring(dot + 1, open - dot - 1).Trim();
-			var method = target == null ? null : type.GetMethods().FirstOrDefault(m => m.Name == name && m.GetParameters().Length == 1);
+			int open = text.IndexOf('(');
+			string[] parts;
+			var target = ComponentAt(root, text.Substring(0, open), where, out parts);
+			if (target == null) return;
+			var name = parts[1].Trim();
+			var method = Events.PersistentCall.MethodOf(target.GetType(), name);
 			if (ev == null || method == null) { Debug.LogError(where + "no event, or no method " + text); return; }
 			var arg = text.Substring(open + 1, text.LastIndexOf(')') - open - 1);
 			SetMember(root, method.GetParameters()[0].ParameterType, arg, where, v => ev.AddPersistentCall(target, name, (Object)v));
