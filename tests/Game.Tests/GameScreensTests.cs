@@ -407,7 +407,13 @@ public class GameScreensTests
 	[Fact]
 	public void OrbsDroppedByHitsChargeACompanionWhoseSkillThenFires()
 	{
-		using (var stage = new StageOne())
+		// the server's enemy data, in a new version, makes the first enemy last through a skill (a version of its own:
+		// the save file, kept within this process, holds the versions an earlier test's start took)
+		using (var stage = new StageOne(_server =>
+		{
+			_server.State.Seed.enemies.Find(_enemy => _enemy.id == 1).hp *= 4;
+			_server.State.Seed.data_version += 2;
+		}))
 		{
 			var units = Get<BattleUnitParamModel>(stage.Battle, "m_battle_unit_param_model");
 			// the first skill and a second one, once a companion is charged again
