@@ -309,7 +309,7 @@ public class GameScreensTests
 		using (var stage = new StageOne(_server =>
 		{
 			_server.State.Seed.enemies.Find(_enemy => _enemy.id == 1).atk = 100;
-			_server.State.Seed.data_version++;
+			PlayerSteps.NewDataVersion(_server);
 			_server.State.Items[1] = 2;
 			_server.State.Items[3] = 2;
 		}))
@@ -407,12 +407,11 @@ public class GameScreensTests
 	[Fact]
 	public void OrbsDroppedByHitsChargeACompanionWhoseSkillThenFires()
 	{
-		// the server's enemy data, in a new version, makes the first enemy last through a skill (a version of its own:
-		// the save file, kept within this process, holds the versions an earlier test's start took)
+		// the server's enemy data, in a new version, makes the first enemy last through a skill
 		using (var stage = new StageOne(_server =>
 		{
 			_server.State.Seed.enemies.Find(_enemy => _enemy.id == 1).hp *= 4;
-			_server.State.Seed.data_version += 2;
+			PlayerSteps.NewDataVersion(_server);
 		}))
 		{
 			var units = Get<BattleUnitParamModel>(stage.Battle, "m_battle_unit_param_model");

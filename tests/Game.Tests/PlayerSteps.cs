@@ -23,4 +23,13 @@ public static class PlayerSteps
 		RunningPopup<Popup_Interstitial>().OnPressClose();
 		Assert.True(Engine.RunUntil(() => PopupManager.Instance.GetCurrent() == null, 300));
 	}
+
+	static int s_newDataVersions;
+
+	/// <summary>Gives the server's data, changed before the start, a version no other start in this process took, so that
+	/// the client takes it: the save file (its folder is kept from the first start) holds the versions last taken.</summary>
+	public static void NewDataVersion(GameServerStandIn.GameServer _server)
+	{
+		_server.State.Seed.data_version += ++s_newDataVersions;
+	}
 }

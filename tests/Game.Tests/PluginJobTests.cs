@@ -97,7 +97,7 @@ public class PluginJobTests
 		using (var host = new GameHost())
 		{
 			host.Server.State.Seed.ad_setting.movie_rate_nend = 0;
-			host.Server.State.Seed.data_version++;	// a new version, so that a client holding older settings takes these
+			PlayerSteps.NewDataVersion(host.Server);
 			host.Start();
 			Assert.True(host.RunUntilScene(SceneManager.eScene.Title, 1000));
 			bool finished = false;
