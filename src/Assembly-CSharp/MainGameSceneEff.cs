@@ -100,7 +100,7 @@ public class MainGameSceneEff : MonoBehaviour
 		}
 
         //ロード
-        bool createdStart = false;
+        bool createdStart = m_start_animator != null;
         if (m_start_animator == null)
 		{
 			m_effResourcePool.Load_Add("Start", "Prefabs", "Start");
@@ -116,7 +116,7 @@ public class MainGameSceneEff : MonoBehaviour
 		}
 
         //フェードのロード
-        bool createdFade = false;
+        bool createdFade = m_black_fade_animator != null;
         if (m_black_fade_animator == null)
 		{
 			
@@ -133,7 +133,7 @@ public class MainGameSceneEff : MonoBehaviour
 		}
 
         //ルーレット
-        bool createdRouletteFade = false;
+        bool createdRouletteFade = m_roulette_fade_animator != null;
         if (m_roulette_fade_animator == null)
 		{
 			m_effResourcePool.Load_Add("Roulette_ScoutChance", "Prefabs/Roulette", "Roulette_ScoutChance");
@@ -148,7 +148,7 @@ public class MainGameSceneEff : MonoBehaviour
 		}
 
         //逃走
-        bool createdEacape = false;
+        bool createdEacape = m_escape_animator != null;
         if (m_escape_animator == null)
 		{
 			m_effResourcePool.Load_Add("Escape", "Prefabs", "Escape");
@@ -164,7 +164,7 @@ public class MainGameSceneEff : MonoBehaviour
 		}
 
         //ゲーム開始
-        bool createdStartStage = false;
+        bool createdStartStage = m_start_main_game_animator != null;
         if (m_start_main_game_animator == null)
 		{
 			m_effResourcePool.Load_Add("Eff_StageStart", "Prefabs", "Eff_StageStart");
