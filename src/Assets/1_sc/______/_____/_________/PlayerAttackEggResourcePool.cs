@@ -38,7 +38,17 @@ public static class PlayerAttackEggResourcePool
 
 		private static void OnLoaded( Texture2D _texture )
 		{
-			if( _texture == null ){ return; }	// 失敗
+			if( _texture == null )	// 失敗
+			{
+				GameClass.eJobType failed_type = m_request_que.GetDataFromList( 0 );
+				m_request_que = m_request_que.Where( (_item) => {return _item != failed_type; } ).ToList();
+				m_current = null;
+				if( m_request_que.Count > 0 )
+				{
+					StartLoad( m_request_que.GetDataFromList( 0 ) );
+				}
+				return;
+			}
 
 			// Spriteに変換して返します
 			Sprite sprite = Sprite.Create( _texture, new Rect( 0, 0, _texture.width, _texture.height ), new Vector2( 0.5f, 0.5f ) );
