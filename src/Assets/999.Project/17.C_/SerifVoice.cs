@@ -509,6 +509,13 @@ public class SerifVoice
 			
 			m_unitOtherVoiceList = null;
 		}
+		
+		m_tempVoiceIdsForLoadCheck		= null;
+		m_unitVoiceIds					= null;
+		m_scenarioVoiceList				= null;
+		m_skillVoiceList				= null;
+		m_systemVoiceIdsForLoadCheck	= null;
+		m_jobVoiceIds					= null;
 	}
 
     /// <summary>
