@@ -102,11 +102,11 @@ public class SmoothNormalize
     {
         if (m_is_moving)
         {
+            m_start_normal = smoothNormalize;
+
             m_is_moving = false;
             m_moving_sec = 0;
             m_waiting_sec = 0;
-
-            m_start_normal = m_target_normal;
         }
         else
         {
