@@ -37,6 +37,7 @@ public class BuffDataModel
 		data.buffParams = _params;
 		data.buffTarget = _target;
 		data.buffKey = key;
+		data.timeMs = 0.0f;
 
 		return key;
 	}
@@ -58,7 +59,7 @@ public class BuffDataModel
 		{
 			_buffData.timeMs = Mathf.Clamp(_buffData.timeMs + deltaMs, 0, _buffData.maxMs);
 
-			if (_buffData.isEnded)
+			if (_buffData.isUsing && _buffData.isEnded)
 			{
 				this.onEndBuff.Execute_Action(_buffData.buffKey);
 				ClearData(_buffData);
