@@ -36,7 +36,7 @@ public static class TiledCSVParser
         return value;
     }
 
-    private static readonly string[] LINE_STRING = { "\r\n" };
+    private static readonly string[] LINE_STRING = { "\r\n", "\n" };
     private static readonly string[] COL_STRING = { "," };
 
 }
