@@ -117,11 +117,11 @@ public class EventCalendar : MonoBehaviour
 			i = 0;
 		}
 
-		if( m_nextHourIndex != i )
+		if( m_nextHourIndex != i || m_nextDate <= date || m_nextDate.Hour != _time_table[i] )
 		{
 			m_nextHourIndex = i;
 			int addDay = 0;
-			if( m_nextHourIndex == 0 && date.Hour > _time_table[m_nextHourIndex] )
+			if( m_nextHourIndex == 0 && date.Hour >= _time_table[m_nextHourIndex] )
 			{
 				addDay++;
 			}
