@@ -39,7 +39,7 @@ public class BattleSerifController : MonoBehaviour
 			serif.gameObject.SetActive( true );
 		}
 		Transform t = serif.transform;
-		Vector3 localVector = t.InverseTransformVector( _world_position );
+		Vector3 localVector = t.parent ? t.parent.InverseTransformPoint( _world_position ) : _world_position;
 		localVector.z = 0.0f;
 		t.localPosition = localVector;
 
