@@ -38,6 +38,7 @@ public class Blinder : MonoBehaviour
     {
         if (is_enable)
         {
+            StopAllCoroutines();
             SetText();
             gameObject.SetActive(true);
         }
