@@ -198,6 +198,7 @@ public class BookCastle : BackButtonBaseComponent
                 m_eCastleState = eCastleState.Standby;
                 break;
             case eCastleState.Finish:
+                m_eCastleState = eCastleState.Standby;
                 if (mOnFinish != null) {
                     NullCheckUtil.Execute_Action(mOnFinish);
                 }
