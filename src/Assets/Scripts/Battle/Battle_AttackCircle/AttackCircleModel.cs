@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 using System;
+using System.Globalization;
 
 /// <summary>
 /// 攻撃円のモデル
@@ -192,27 +193,27 @@ public class AttackCircleInfo
         string _start_sec_str = NullCheckUtil.GetDataFromList(_keys, 5);
 
         position = Vector3.zero;
-        bool _parse_success = float.TryParse(_position_x_str, out position.x);
+        bool _parse_success = float.TryParse(_position_x_str, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out position.x);
         if (!_parse_success)
         {
             position.x = 0;
         }
-        _parse_success = float.TryParse(_position_y_str, out position.y);
+        _parse_success = float.TryParse(_position_y_str, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out position.y);
         if (!_parse_success)
         {
             position.y = 0;
         }
-        _parse_success = float.TryParse(_position_z_str, out position.z);
+        _parse_success = float.TryParse(_position_z_str, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out position.z);
         if (!_parse_success)
         {
             position.z = 0;
         }
-        _parse_success = float.TryParse(_max_sec_str, out max_sec);
+        _parse_success = float.TryParse(_max_sec_str, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out max_sec);
         if (!_parse_success)
         {
             max_sec = 0;
         }
-        _parse_success = float.TryParse(_start_sec_str, out start_sec);
+        _parse_success = float.TryParse(_start_sec_str, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out start_sec);
         if (!_parse_success)
         {
             start_sec = 0;
