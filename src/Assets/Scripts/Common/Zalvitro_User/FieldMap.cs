@@ -88,7 +88,7 @@ public class FieldMap
     }
     public void Async_CreateNpc(TileMapData _map, System.Action _on_created)
     {
-        if (m_creating_static) return;
+        if (m_creating_npc) return;
         m_on_created_npc = _on_created;
         m_tile_map_data = _map;
         if (_map == null)
