@@ -122,7 +122,7 @@ public class AutoScrollModel
 
     public void SkipAnimation()
     {
-        m_onceNormalize = 1.0f;
+        m_onceNormalize = 0.0f;
         m_onceBeforeNormalize = 0.0f;
         m_sec = onceSec;
     }
