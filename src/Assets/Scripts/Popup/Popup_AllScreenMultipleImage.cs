@@ -377,7 +377,7 @@ public class Popup_AllScreenMultipleImage : PopupBase
     {
         m_waitContent = true;
         MultipleImageContent content = this.m_contents[this.m_autoScrollModel.index];
-        if(!content) return;
+        if(!content) { m_waitContent = false; return; }
         content.OnEnd = () =>
         {
             m_waitContent = false;
