@@ -523,6 +523,10 @@ public class SoundManager : Singleton<SoundManager>
 			{
 				SoundManager.BGM_IDS bgm_id = this._GetCurrentBgmID();
 				s_intro_bgm.Record bgm_data = StaticTextLoader.GetBgmData((int)bgm_id);
+				if (bgm_data == null)
+				{
+					return;
+				}
 
 				source.volume = this.m_bgm_master_volume * bgm_data.vol / 100;
 
