@@ -92,7 +92,7 @@ public class RouletteViewUI : BackButtonBaseComponent
         }
         if (m_screen_trigger)
         {
-            m_screen_trigger.enabled = false;
+            m_screen_trigger.enabled = _is_lock;
         }
     }
     /// <summary>
