@@ -61,6 +61,7 @@ public class Popup_Shop_GudecoinDetail : PopupBase
             amount = m_shopData.content[0].contentNum;
         }
         
+        if (m_shopData.content.Length > 0)
         switch (m_shopData.content[0].contentType)
         {
 	        case GameClass.eAssetType.Money:
