@@ -203,15 +203,15 @@ public class InterstitialManager : MonoBehaviour
 	{
 		//割合を格納
 		List<KeyValuePair<string, int>> _rateList = new List<KeyValuePair<string, int>>();
-		if (DB.mAdSetting.movieRateMaio > 0)
+		if (DB.mAdSetting.interstitialImobile > 0)
 		{
 			_rateList.Add(new KeyValuePair<string, int>(AD_NAME_IMOBILE, DB.mAdSetting.interstitialImobile));
 		}
-		if (DB.mAdSetting.movieRateNend > 0)
+		if (DB.mAdSetting.interstitialNend > 0)
 		{
 			_rateList.Add(new KeyValuePair<string, int>(AD_NAME_NEND, DB.mAdSetting.interstitialNend));
 		}
-		if (DB.mAdSetting.movieRateFive > 0)
+		if (DB.mAdSetting.interstitialFive > 0)
 		{
 			_rateList.Add(new KeyValuePair<string, int>(AD_NAME_FIVE, DB.mAdSetting.interstitialFive));
 		}
