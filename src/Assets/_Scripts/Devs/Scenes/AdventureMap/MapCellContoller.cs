@@ -40,14 +40,14 @@ public class MapCellContoller : MonoBehaviour, IScrollCellController
         }
         m_cells.Clear();
         m_created_max = 0;
-        m_col_count = mCellDatas.Max( _data =>
+        m_col_count = mCellDatas.Count == 0 ? 0 : mCellDatas.Max( _data =>
         {
             MapRowData row = _data as MapRowData;
             if ( row == null ) return 0;
             if ( row.cell_sprites == null ) return 0;
             return row.cell_sprites.Length;
         } );
-        m_row_max = max / m_col_count;
+        m_row_max = m_col_count == 0 ? 0 : max / m_col_count;
 
         m_cell_size = GetCellSize();
 
