@@ -73,6 +73,7 @@ public class BookUnitScrollCell : DataScrollCell
 			else if (m_icon_list[i - offset_].GetUnitId != view_list[i].unitId)
 			{
 				m_icon_list[i - offset_].Init(i, view_list[i]);
+				GameObjectUtil.SetActiveWhenNeeded(m_icon_list[i - offset_].gameObject, true);
 			}
 			else
 			{
