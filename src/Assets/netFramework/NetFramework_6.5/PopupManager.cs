@@ -116,7 +116,7 @@ public class ElapsedTimeCaller
 					NullCheckUtil.Execute_Action(pair.Value.call_data[i].callback, pair.Key, i);
 					++pair.Value.call_count[i];
 
-					return;
+					continue;
 				}
 
 				int check_ms = 
