@@ -446,7 +446,7 @@ public class BattleManager : MonoBehaviour
     
     private void StartCreateMirrorBall(System.Action _onCreated)
     {
-        if (m_original_shield_eff_view != null)
+        if (mirror_ball_animator != null)
         {
             NullCheckUtil.Execute_Action(_onCreated);
             return;
