@@ -97,6 +97,7 @@ public class Popup_LuckyChance : PopupBase
         if (is_skiped)
         {
             m_eState = Popup_LuckyChance_TV.eState.StandBy;
+            Singleton<SoundManager>.Instance.bgmMasterVolume = m_before_bgm_vol;
         }
         else
         {
