@@ -46,6 +46,7 @@ public class GudeCoinShopContent : MonoBehaviour
             amount = m_shopData.content[0].contentNum;
         }
 
+        if (m_shopData.content.Length > 0)
         switch (m_shopData.content[0].contentType)
         {
             case GameClass.eAssetType.Money:
@@ -61,7 +62,7 @@ public class GudeCoinShopContent : MonoBehaviour
                     icon.SetEnableButton(false);
                     icon.gameObject.SetActive(true);
                     m_iEnumerator = icon.InitIcon(new IconItem.IconItemData() { itemId = item_id, itemCount = amount });
-                    if (this.gameObject.activeSelf)
+                    if (this.gameObject.activeInHierarchy)
                     {
                         StartCoroutine(m_iEnumerator);
                         m_iEnumerator = null;
@@ -84,7 +85,7 @@ public class GudeCoinShopContent : MonoBehaviour
                     m_iEnumerator = icon.InitIcon(new IconJob.IconJobData() { jobId = item_id , job_data = job_data});
                     icon.SetEnableButton(false);
                     icon.gameObject.SetActive(true);
-                    if (this.gameObject.activeSelf)
+                    if (this.gameObject.activeInHierarchy)
                     {
                         StartCoroutine(m_iEnumerator);
                         m_iEnumerator = null;
