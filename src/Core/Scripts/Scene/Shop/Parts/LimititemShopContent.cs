@@ -60,7 +60,7 @@ public class LimititemShopContent : MonoBehaviour
                 icon.gameObject.SetActive(true);
                 m_iEnumerator = icon.InitIcon(new IconItem.IconItemData() { itemId = item_id , itemCount = amount});
 
-                if (this.gameObject.activeSelf)
+                if (this.gameObject.activeInHierarchy)
                 {
                     StartCoroutine(m_iEnumerator);
                     m_iEnumerator = null;
