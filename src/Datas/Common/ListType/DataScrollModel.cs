@@ -216,14 +216,14 @@ public class DataScrollModel
         cellController.SetPaddingHorizontal(mPaddingLeft, mPaddingRight);
 
         if (this.scrollDirection == eScrollDirection.Horizontal) {
-            this.mScrollSize = 
+            this.ScrollSize = 
                 new Vector2(
 					mCellDatas.Sum(_cell => ( _cell.width ))+ this.mPaddingRight + this.mPaddingLeft , 
-					this.mScrollBaseSize.x
+					this.mScrollBaseSize.y
 				);
         }
         else {
-            this.mScrollSize = 
+            this.ScrollSize = 
                 new Vector2(
 					this.mScrollBaseSize.x , 
 					this.mCellDatas.Sum(_cell => ( _cell.height )) + this.mPaddingTop + this.mPaddingBottom 
@@ -309,7 +309,7 @@ public class DataScrollModel
             }
         }
 
-        if (mCellDatas.Count > 1 && i >= mCellDatas.Count)
+        if (mCellDatas.Count > 0 && i >= mCellDatas.Count)
             i = mCellDatas.Count - 1;
 
         return i;
@@ -340,7 +340,7 @@ public class DataScrollModel
             }
         }
 
-        if (mCellDatas.Count > 1 && i >= mCellDatas.Count)
+        if (mCellDatas.Count > 0 && i >= mCellDatas.Count)
             i = mCellDatas.Count - 1;
 
         return i;
