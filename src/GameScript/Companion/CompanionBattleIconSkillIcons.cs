@@ -148,7 +148,7 @@ public class CompanionBattleIconSkillIcons
             l_switch_color_image.color = Color.white;
             //マックスパワー中に出現するエフェクト
             m_skill_point_effs.Add(null);
-            var l_point = i;
+            var l_point = m_skill_point_effs.Count - 1;
 
             StaticResourcePool.GetAsync_BattleSkillPointEff(
                 (_eff) =>
