@@ -33,6 +33,9 @@ public class SliderToggleButton : MonoBehaviour
             }
 
             m_slider.value = value ? 1f : 0f;
+            if (m_onChangeValue != null) {
+                m_onChangeValue.Invoke(value);
+            }
         }
     }
 
