@@ -117,7 +117,7 @@ public class AreaSelectBackGround : MonoBehaviour {
     }
     foreach (int key in m_dicKeys) {
       if (areaSelectObjects[key] == null) {
-        return;
+        continue;
       }
       bool active = _active && IsOpenedArea(key);
       if (areaSelectObjects[key].gameObject.activeSelf != active) {
