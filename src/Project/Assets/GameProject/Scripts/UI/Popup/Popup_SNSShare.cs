@@ -91,6 +91,10 @@ public class Popup_SNSShare : PopupBase
                     PopupManager.Instance.Close(this);
                 });
         }
+        else
+        {
+            m_eState = eState.Standby;
+        }
 
         string sharetext = string.Empty;
 
