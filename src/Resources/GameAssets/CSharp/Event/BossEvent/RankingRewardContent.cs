@@ -157,7 +157,7 @@ public class RankingRewardContent : MonoBehaviour
             {
                 StartCoroutine(m_IEnumerators[i]);
             }
-            m_IEnumerators = null;
+            m_IEnumerators.Clear();
         }
     }
 }
