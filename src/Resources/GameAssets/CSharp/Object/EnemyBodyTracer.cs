@@ -56,7 +56,8 @@ public class EnemyBodyTracer : MonoBehaviour
         Transform parent_tf = transform.parent;
         if ( parent_tf == null )
         {
-            parent_tf = cacheTransform;
+            cacheTransform.position = new Vector3( pos.x, pos.y, 0.0f );
+            return;
         }
         var localPos = parent_tf.InverseTransformPoint( pos );
         localPos.z = 0.0f;
