@@ -188,7 +188,7 @@ public class NendAdHelper : MonoBehaviour
             return;
         }
 
-        s_nend_setting.Record data = StaticTextLoader.GetNendAdData( (int)eAdNendId.NEND_AD_INTERSTITIAL_ANDROID );
+        s_nend_setting.Record data = StaticTextLoader.GetNendAdData( (int)(Application.platform == RuntimePlatform.IPhonePlayer ? eAdNendId.NEND_AD_INTERSTITIAL_IOS : eAdNendId.NEND_AD_INTERSTITIAL_ANDROID) );
         NendAdInterstitial.Instance.Load(data.api_key, data.spot_id.ToString());
     }
 
@@ -202,7 +202,7 @@ public class NendAdHelper : MonoBehaviour
             return;
         }
 
-        s_nend_setting.Record data = StaticTextLoader.GetNendAdData( (int)eAdNendId.NEND_AD_INTERSTITIAL_ANDROID );
+        s_nend_setting.Record data = StaticTextLoader.GetNendAdData( (int)(Application.platform == RuntimePlatform.IPhonePlayer ? eAdNendId.NEND_AD_INTERSTITIAL_IOS : eAdNendId.NEND_AD_INTERSTITIAL_ANDROID) );
         NendAdInterstitial.Instance.Show(data.spot_id.ToString());
     }
 }
