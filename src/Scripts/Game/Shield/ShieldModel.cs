@@ -202,6 +202,7 @@ public class ShieldModel
     {
         if (!m_shield_opened)
         {
+            m_collider_list.Remove(_other);
             return;
         }
 
