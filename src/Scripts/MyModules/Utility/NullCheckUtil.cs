@@ -261,7 +261,7 @@ public static class NullCheckUtil
 	/// <summary>
 	/// 拡張メソッド：指定した配列の要素の値をキャストしメンバ結果を返す。成功したかどうかの真偽値を返す。
 	/// </summary>
-	public static bool GetDataFromObjectArray<T>( this object[] _objects, int _index, T _result )
+	public static bool GetDataFromObjectArray<T>( this object[] _objects, int _index, out T _result )
 	{
 		_result = default( T );
 
