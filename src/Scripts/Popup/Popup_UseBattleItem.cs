@@ -249,7 +249,7 @@ public class Popup_UseBattleItem : PopupBase
     {
         if(m_param.onPressOk != null && m_okButton)
         {
-            m_cancelButton.onClick.RemoveAllListeners();
+            m_okButton.onClick.RemoveAllListeners();
             System.Action soundAction = () => {
                 SoundManager.PlaySe(SoundManager.SE_IDS.SE_GENERAL_OK);
                 m_param.onPressOk.Invoke(UseCount);
