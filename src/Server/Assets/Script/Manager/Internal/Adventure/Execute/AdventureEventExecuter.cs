@@ -269,7 +269,7 @@ public class AdventureEventExecuter : IAdventureEventExecuter
 		}
 
 		this.mActiveMessageSec = Mathf.Clamp(this.mActiveMessageSec + Time.deltaTime, 0, this.mMessageSec);
-		float normalize = Mathf.Clamp01(this.mActiveMessageSec / this.mMessageSec);
+		float normalize = this.mMessageSec > 0f ? Mathf.Clamp01(this.mActiveMessageSec / this.mMessageSec) : 1.0f;
 
 		int messageCount = Mathf.RoundToInt(this.mActiveMessage.Length * normalize);
 		string nowMessage = this.mActiveMessage.Substring(0, messageCount);
@@ -367,7 +367,7 @@ public class AdventureEventExecuter : IAdventureEventExecuter
 
 		if(this.mActiveEventData == null)
 		{
-			this.callBack.OnEnd(this.mEventId);
+			this.Start_End();
 			return;
 		}
 
