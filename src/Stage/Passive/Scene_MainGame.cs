@@ -556,7 +556,7 @@ public class Scene_MainGame : SceneBase
 		var enemyList = DB.GetStageEnemies();
 		var enemyIdList = new List<int>();
 		var otherSerifList = new List<s_unit_other_voice.Record>();
-		for (var n = 0; n < enemyList.Length; ++n)
+		for (var n = 0; enemyList != null && n < enemyList.Length; ++n)
 		{
 			var enemyId = enemyList[n].enemyId;
 			var voiceSameSoundBossId = enemyId;
