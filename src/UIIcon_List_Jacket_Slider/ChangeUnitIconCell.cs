@@ -128,7 +128,7 @@ public class ChangeUnitIconCell : MonoBehaviour{
         if( m_iconUnit )
         {
             //インスタンスも消しておく
-            DestroyObject( m_iconUnit );
+            DestroyObject( m_iconUnit.gameObject );
             m_iconUnit = null;
         }
     }
