@@ -389,7 +389,9 @@ public class ResourceManager : Singleton<ResourceManager>
 		//各状態に合わせてロード処理を起動
 		if( isABResource && isDlAnable ){
 			AssetBundles.AssetBundleManager.ClearDownloadError(mCurrentQue.GetPath());	//念のためエラー用リストからAB名を消しておく
-			StartABLoad();
+			if( !StartABLoad() ){
+				StartResourcesLoad();
+			}
 		}else{
 			StartResourcesLoad();
 		}
