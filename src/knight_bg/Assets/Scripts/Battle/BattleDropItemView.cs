@@ -57,6 +57,7 @@ public class BattleDropItemView : MonoBehaviour {
     protected int mEndBufferMs = 50;
     protected int mSumMs = 0;
     protected int mBeforeMs = 0;
+    float mSumMsFraction = 0f;
     protected float mScale = 1f;
 
     eState m_state = eState.None;
@@ -284,7 +285,10 @@ public class BattleDropItemView : MonoBehaviour {
         }
 
         mBeforeMs = mSumMs;
-        mSumMs += (int)(Time.deltaTime * 100f);
+        mSumMsFraction += Time.deltaTime * 100f;
+        int addMs = (int)mSumMsFraction;
+        mSumMsFraction -= addMs;
+        mSumMs += addMs;
         mNormalize = Mathf.Clamp01((float)mSumMs / mMaxMs);
 
         int activeMovePointKey = GetActiveMovePointKey();
