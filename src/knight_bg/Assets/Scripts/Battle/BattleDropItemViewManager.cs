@@ -45,7 +45,7 @@ public class BattleDropItemViewManager : MonoBehaviour {
     {
         BattleDropItemView item = null;
 
-        if (!m_view_dictionary.ContainsKey(_key))
+        if (!m_view_dictionary.TryGetValue(_key, out item))
         {
             item = GetView();
             m_view_dictionary.Add(_key, item);
