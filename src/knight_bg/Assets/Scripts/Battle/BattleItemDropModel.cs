@@ -182,6 +182,7 @@ public class BattleItemDropModel
     public void ClearDrop()
     {
         m_drop_battle_item.Clear();
+        m_drop_orb_targets.Clear();
     }
 
     public int AddDrop(BattleDrop _drop)
