@@ -89,6 +89,7 @@ public class Popup_DataMoving_Certification : PopupBase {
             return;
         }
 
+        m_eState = eState.Standby;
         PopupManager.Instance.Open<Popup_DataMoving_Comple>(m_InputPassWord.text, m_InputUserPassWord.text);
     }
 }
