@@ -282,7 +282,7 @@ public class Param
             return;
         }
 
-        NullCheckUtil.Execute_Action( m_param.onPressCancel );
+        NullCheckUtil.Execute_Action( m_param == null ? null : m_param.onPressCancel );
         SoundManager.PlaySe( SoundManager.SE_IDS.SE_GENERAL_CANCEL );
     }
 
@@ -310,12 +310,11 @@ public class Param
 
     void Moved()
     {
-        m_waitContent = true;
-
         var content = m_contents[m_autoScrollModel.index];
         if( !content ){
             return;
         }
+        m_waitContent = true;
         content.OnEnd = () => {
             m_waitContent = false;
             content.OnEnd = null;
