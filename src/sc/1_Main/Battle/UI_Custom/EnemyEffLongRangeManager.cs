@@ -130,6 +130,10 @@ public class EnemyEffLongRangeManager : MonoBehaviour
 					// プレファブを"エフェクト管理"に格納する
 					NullCheckUtil.Execute_Action(AddLoadedEffToBranch);
 
+					// 既に"_key"に相当するエフェクトが読込済みの状態にする
+					loaded_check[key] = true;
+					m_ready_eff_key_dic[key] = true;
+
 				} else  // プレファブの取得後に実行する処理が登録されている = 読込中
 				{
 					// 読込が完了するまで"_key"に相当するプレファブの格納を遅らせる
@@ -137,12 +141,16 @@ public class EnemyEffLongRangeManager : MonoBehaviour
 					{
 						m_eff_end_load_sub_actions.Add(key, null);
 					}
-					m_eff_end_load_sub_actions[key] += AddLoadedEffToBranch;
+					m_eff_end_load_sub_actions[key] += () => {
+						NullCheckUtil.Execute_Action(AddLoadedEffToBranch);
+						if (loaded_check[key]) { return; }
+						loaded_check[key] = true;
+						if (this.IsTargetLoaded(loaded_check))
+						{
+							NullCheckUtil.Execute_Action(onEndedLoad);
+						}
+					};
 				}
-
-				// 既に"_key"に相当するエフェクトが読込済みの状態にする
-				loaded_check[key] = true;
-				m_ready_eff_key_dic[key] = true;
 
 			} else // 初読込である
 			{
@@ -318,6 +326,8 @@ public class EnemyEffLongRangeManager : MonoBehaviour
 		
 		// エフェクトがロードを終えた後に実行したい処理を空に
 		m_eff_end_load_actions.Clear();
+		m_eff_end_load_sub_actions.Clear();
+		m_ready_eff_key_dic.Clear();
 	}
 
 	/// <summary>
