@@ -70,6 +70,7 @@ public abstract class MultiSelectViewBase<T> : BackButtonBaseComponent
 			return;
 		}
 		this.IsEnable = false;
+		this.m_result = _select;
 		NullCheckUtil.Execute_Action(this.onPress, _select);
 	}
 
