@@ -123,7 +123,7 @@ public class ChapterSelectBackGround : MonoBehaviour
 		{
 			if( chapterSymbolObjects[ key] == null )
 			{
-				return;
+				continue;
 			}
 			
 			var isActive = _active && IsOpenedSymbol( key.Key , key.Value );
