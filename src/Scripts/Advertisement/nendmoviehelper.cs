@@ -39,7 +39,7 @@ public static class NendMovieHelper
 			int video_index = 0;
 
 			// 動画用のIDを取得
-			video_index = (int)NendAdHelper.eAdNendId.NEND_AD_MOVIE_ANDROID;
+			video_index = (int)(Application.platform == RuntimePlatform.IPhonePlayer ? NendAdHelper.eAdNendId.NEND_AD_MOVIE_IOS : NendAdHelper.eAdNendId.NEND_AD_MOVIE_ANDROID);
 
 			s_nend_setting.Record nend_data = StaticTextLoader.GetNendAdData( video_index);
 			if( nend_data == null)
