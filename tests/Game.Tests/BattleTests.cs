@@ -184,6 +184,11 @@ public class BattleTests
 
 			b.Shield.ShieldClose();
 			Assert.False(b.Hit(b.EnemyAttack()).isBlocked);
+			// the enemy that left while the shield was closed is not blocked when it opens again
+			b.Shield.OnExitShield(b.Body.GetComponent<Collider2D>());
+			b.Shield.ShieldOpen();
+			Assert.False(b.Hit(b.EnemyAttack()).isBlocked);
+			b.Shield.ShieldClose();
 
 			// a weak enemy still takes 1
 			b.Units.SetEnemy(new UserData.StageEnemy { enemyId = 1 }, b.Buffs.ResultEnemyBuffChangeParam);
@@ -337,6 +342,14 @@ public class BattleTests
 			Assert.NotEqual(atk, b.Units.GetBattlePartyData().attack);
 			b.Frames(60);
 			Assert.Equal(atk, b.Units.GetBattlePartyData().attack);
+
+			// a buff started in the frame another ended, in the slot that one left, runs its full time too
+			var buff = new BattleBuffModel.BattleBuffData { buffTarget = BuffData.eBuffTarget.Player, changeAtkPercent = 5000, enableSec = 1f };
+			b.Buffs.StartBuff(buff);
+			Assert.True(b.FramesUntil(() => b.Units.GetBattlePartyData().attack == atk, 90) > 0);
+			b.Buffs.StartBuff(buff);
+			b.Frames(3);
+			Assert.NotEqual(atk, b.Units.GetBattlePartyData().attack);
 		}
 	}
 }

@@ -116,6 +116,23 @@ public class MenuScreenTests
 	}
 
 	[Fact]
+	public void ACoinExchangeOfASetItemWithNoContentIsListedInTheCoinShopAndATapOnItOpensItsDetail()
+	{
+		using (GoTo(SceneManager.eScene.Shop, _server =>
+		{
+			SeedShop exchange = _server.State.Seed.shop.Single(_shop => _shop.payment_type == AssetType.Item);
+			exchange.set_item_id = 5;
+			exchange.content.Clear();
+			PlayerSteps.NewDataVersion(_server);
+		}))
+		{
+			UnityEngine.Object.FindObjectOfType<ShopController>().OnPressGudeCoinShop();
+			PlayerSteps.RunningPopup<Popup_Shop_GudeCoin>().GetComponentInChildren<GudeCoinShopContent>().OnPressPurcase();
+			PlayerSteps.RunningPopup<Popup_Shop_GudecoinDetail>();
+		}
+	}
+
+	[Fact]
 	public void ADrawOnTheGachaScreenSpendsTheEggsAndShowsTheJobDrawnAndATenDrawShowsItsTenResults()
 	{
 		// DB outlives the host, unlike in a new process: no items left by an earlier test (a ticket would be

@@ -325,5 +325,24 @@ public class NetworkTests
 		}
 	}
 
+	[Fact]
+	public void ADataMoveCheckedFromTheTitleButNotTakenLeavesTheCheckScreensCloseWorking()
+	{
+		using (var host = Boot(null, s => s.State.Password = "pass"))
+		{
+			UnityEngine.Object.FindObjectOfType<Scene_Title>().OnPressMoving();
+			PlayerSteps.RunningPopup<Popup_DataMoving>().OnPressCertification();
+			var check = PlayerSteps.RunningPopup<Popup_DataMoving_Certification>();
+			GameScreensTests.Get<TMPro.TMP_InputField>(check, "m_InputPassWord").text = "pass";
+			GameScreensTests.Get<TMPro.TMP_InputField>(check, "m_InputUserPassWord").text = host.Server.State.UserCode;
+			check.OnPressInputPassword();
+			PlayerSteps.RunningPopup<Popup_DataMoving_Comple>().OnPressClose();
+
+			Assert.Same(check, PlayerSteps.RunningPopup<Popup_DataMoving_Certification>());
+			check.OnPressClose();
+			PlayerSteps.RunningPopup<Popup_DataMoving>();
+		}
+	}
+
 	#endregion
 }
