@@ -61,7 +61,7 @@ public class EnemyAI
 	int m_attack_count;
 
 	/// <summary>逃走攻撃の終わりに呼ぶ(falseの間は逃走継続で待機する)</summary>
-	Func<bool> m_escape_attack_returned;
+	Func<bool> m_on_escape_attack_end;
 	bool m_escape_attack_started;
 	float m_escape_attack_wait_sec;
 
@@ -126,18 +126,18 @@ public class EnemyAI
 	/// </summary>
 	public void ChangeState()
 	{
-		if (m_escape_attack_returned != null)
+		if (m_on_escape_attack_end != null)
 		{
 			if (!m_escape_attack_started)
 			{
 				return;
 			}
-			if (!m_escape_attack_returned())
+			if (!m_on_escape_attack_end())
 			{
 				SetState(eState.Idle);
 				return;
 			}
-			m_escape_attack_returned = null;
+			m_on_escape_attack_end = null;
 		}
 
 		switch (m_state)
@@ -169,7 +169,7 @@ public class EnemyAI
 		{
 			return;
 		}
-		m_escape_attack_returned = null;
+		m_on_escape_attack_end = null;
 		SetState(eState.Dead);
 	}
 
@@ -191,7 +191,7 @@ public class EnemyAI
 	public void RequestComing()
 	{
 		m_attack_count = 0;
-		m_escape_attack_returned = null;
+		m_on_escape_attack_end = null;
 		SetState(eState.Coming);
 	}
 
@@ -200,7 +200,7 @@ public class EnemyAI
 	/// </summary>
 	public void RequestComeBack()
 	{
-		m_escape_attack_returned = null;
+		m_on_escape_attack_end = null;
 		SetState(eState.ComeBack);
 	}
 
@@ -215,14 +215,14 @@ public class EnemyAI
 	/// <param name="_on_end">攻撃が終わったときに呼ぶ。falseを返す間は待機して次の終わりにまた呼ぶ</param>
 	public void RequestEscapeAttack(Func<bool> _on_end)
 	{
-		m_escape_attack_returned = _on_end;
+		m_on_escape_attack_end = _on_end;
 		m_escape_attack_started = false;
 		m_escape_attack_wait_sec = ESCAPE_ATTACK_DELAY_SEC;
 	}
 
 	void Update_EscapeAttack(float _delta_sec)
 	{
-		if (m_escape_attack_returned == null || m_escape_attack_started)
+		if (m_on_escape_attack_end == null || m_escape_attack_started)
 		{
 			return;
 		}
