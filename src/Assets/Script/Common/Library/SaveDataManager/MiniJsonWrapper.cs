@@ -118,10 +118,10 @@ public static class MiniJsonWrapper
 	// MiniJSON の値を _type の値にする
 	private static object FromJsonValue(object _value, Type _type)
 	{
-		Type nullable = Nullable.GetUnderlyingType(_type);
-		if (nullable != null)
+		Type underlying = Nullable.GetUnderlyingType(_type);
+		if (underlying != null)
 		{
-			return _value == null ? null : FromJsonValue(_value, nullable);
+			return _value == null ? null : FromJsonValue(_value, underlying);
 		}
 		if (_value == null)
 		{
