@@ -113,8 +113,7 @@ namespace UnityEngine
 			string name = path.Substring(path.LastIndexOf('/') + 1);
 			if (type == typeof(Object))
 			{
-				var prefabFile = FindFile(root, path, ".prefab");
-				if (prefabFile != null) return LoadCached(root, cache, path, typeof(GameObject));
+				if (FindFile(root, path, ".prefab") != null) return LoadCached(root, cache, path, typeof(GameObject));
 				return FindTextFile(root, path) != null ? LoadCached(root, cache, path, typeof(TextAsset)) : null;
 			}
 			if (type == typeof(GameObject))

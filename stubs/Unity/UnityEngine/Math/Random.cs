@@ -45,8 +45,7 @@ namespace UnityEngine
 		// A random float between min and max, both included.
 		public static float Range(float minInclusive, float maxInclusive)
 		{
-			float t = value;
-			return minInclusive + (maxInclusive - minInclusive) * t;
+			return minInclusive + (maxInclusive - minInclusive) * value;
 		}
 
 		// A random int from min (included) to max (excluded); min when they are equal.
