@@ -48,7 +48,7 @@ namespace GameServerStandIn
 		public GameServer(int? _port = null, string _seedPath = null, Func<int> _clock = null, int _randomSeed = 1)
 		{
 			m_askedPort = _port ?? PortFromEnvironment();
-			if (m_askedPort < 0 || m_askedPort > 65535)
+			if (m_askedPort < IPEndPoint.MinPort || m_askedPort > IPEndPoint.MaxPort)
 			{
 				throw new ArgumentOutOfRangeException(nameof(_port), m_askedPort, "not a port");
 			}

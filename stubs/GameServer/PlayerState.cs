@@ -172,7 +172,7 @@ namespace GameServerStandIn
 		// user level: the sum of the job levels (at least 1, at most a byte as the loader reads it)
 		public int Level
 		{
-			get { return Math.Max(1, Math.Min(255, Jobs.Values.Sum())); }
+			get { return Math.Max(1, Math.Min(byte.MaxValue, Jobs.Values.Sum())); }
 		}
 
 		public int GoldEggSum

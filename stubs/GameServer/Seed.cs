@@ -375,7 +375,7 @@ namespace GameServerStandIn
 	public sealed class SeedRevival
 	{
 		public int plan_a_hp = 5000;
-		public int plan_b_hp = 10000;
-		public int plan_c_hp = 10000;
+		public int plan_b_hp = StageProgress.FULL;
+		public int plan_c_hp = StageProgress.FULL;
 	}
 }
