@@ -1,5 +1,5 @@
-// Stand-in for the Five ad SDK as the game reaches it (FiveHelper, the SDK's helper, which the first
-// commit lacks): InitInterstitial loads a blank interstitial a frame later; ShowInterstitial shows it
+// Stand-in for the Five ad SDK as the game reaches it (FiveHelper, the SDK's helper, which the scripts
+// call and src/ does not hold): InitInterstitial loads a blank interstitial a frame later; ShowInterstitial shows it
 // (nothing is drawn) and it is closed at once.
 public static class FiveHelper
 {
