@@ -9,7 +9,7 @@ using Xunit;
 
 /// <summary>
 /// Master data: the shipped s_* tables as StaticTextLoader loads them on the boot
-/// (Initialize in the Announce scene, InitializeLocalData in GameManager), and the lookups the jobs use.
+/// (Initialize in the Announce scene, InitializeLocalData in GameManager), and the lookups the game makes.
 /// </summary>
 public class MasterDataTests
 {

@@ -63,7 +63,7 @@ public class NetworkTests
 		return Request(CONNECTION_TYPE.DRAW_GACHA, _gachaId, TimeManager.serverTime, 0, 0, 0, _movie);
 	}
 
-	#region jobs
+	#region answered requests
 
 	[Fact]
 	public void TheStartFillsDBWithTheSeedsUnitsItemsAndStages()

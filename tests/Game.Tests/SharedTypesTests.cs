@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The shared own types the jobs rest on: the popup queue and the back button on the booted
+/// The game's shared types: the popup queue and the back button on the booted
 /// game, the weighted lottery, the data branch, the component search and the full-width check.
 /// </summary>
 public class SharedTypesTests

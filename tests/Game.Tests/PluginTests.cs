@@ -7,7 +7,7 @@ using UnityEngine.Purchasing;
 using Xunit;
 
 /// <summary>The game's own code that calls the SDKs: billing, ads, share, save data, asset bundles.</summary>
-public class PluginJobTests
+public class PluginTests
 {
 	const string PRODUCT_ID = "jp.standin.gudetama.goldegg10";
 
