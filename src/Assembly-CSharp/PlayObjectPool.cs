@@ -162,9 +162,7 @@ public class PlayObjectPool {
 		}
 
 		/** 管理リストへ追加. */
-		if ( m_skillEffDictionary.ContainsKey( play_key ) ) {
-			StopObject( play_key );
-		}
+		StopObject( play_key );
 		if ( !m_skillEffDictionary.ContainsKey( play_key ) ) {
 			m_skillEffDictionary.Add( play_key, new KeyValuePair<string, IPlayObject>() );
 		}
