@@ -375,9 +375,9 @@ public class Popup_AllScreenMultipleImage : PopupBase
 
     void Moved()
     {
-        m_waitContent = true;
         MultipleImageContent content = this.m_contents[this.m_autoScrollModel.index];
-        if(!content) { m_waitContent = false; return; }
+        if(!content) return;
+        m_waitContent = true;
         content.OnEnd = () =>
         {
             m_waitContent = false;
