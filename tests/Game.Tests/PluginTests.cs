@@ -177,6 +177,41 @@ public class PluginTests
 	}
 
 	[Fact]
+	public void AnIMobileInterstitialWhoseIosAdIdsTheBundleLacksOpensEmptyAndCloses()
+	{
+		string folder = MakeBundleFolder("ゆうしゃ");
+		string ads = Path.Combine(folder, TEXT_BUNDLE, "s_imobile_setting.json");
+		File.WriteAllLines(ads, Array.FindAll(File.ReadAllLines(ads), line => !line.Contains("\"id\": 2")));
+		try
+		{
+			var host = new GameHost();
+			host.Server.State.Seed.ab_dl_url = new Uri(folder).AbsoluteUri;
+			host.Server.State.Seed.ad_setting.interstitial_imobile = 1;
+			host.Server.State.Seed.ad_setting.interstitial_interval = 1;
+			PlayerSteps.NewDataVersion(host.Server);
+			using (host.Start())
+			{
+				Assert.True(host.RunUntilScene(SceneManager.eScene.Title, 1000));
+				PlayerSteps.EnterScene(host, SceneManager.eScene.Home, 3000);
+
+				// the sponsored ad was the run's first; the next entry to Home draws the i-mobile one, whose ids
+				// the helper lacks: the popup opens with no ad and its × closes it
+				PlayerSteps.EnterScene(host, SceneManager.eScene.Shop, 3000);
+				Singleton<SceneManager>.Instance.ChangeScene(SceneManager.eScene.Home);
+				PlayerSteps.RunningPopup<Popup_iMobile_Interstitial>().OnPressClose();
+
+				Assert.True(Engine.RunUntil(() => PopupManager.Instance.GetCurrent() == null, 300));
+			}
+		}
+		finally
+		{
+			DB.mAbDlUrl = string.Empty;
+			AssetBundles.AssetBundleManager.UnloadAssetBundle(TEXT_BUNDLE);
+			Directory.Delete(folder, true);
+		}
+	}
+
+	[Fact]
 	public void SharePopupHandsTheJobTextAndCaptureToTheShareSheet()
 	{
 		using (var host = new GameHost().Start())

@@ -17,7 +17,7 @@ public class iMobileHelper {
         public IMobileSdkAdsUnityPlugin.AdType type;
 
         public AdInfo (string androidSpotID, string iOSSpotID, IMobileSdkAdsUnityPlugin.AdType _type) {
-            spotID = androidSpotID;
+            spotID = Application.platform == RuntimePlatform.IPhonePlayer ? iOSSpotID : androidSpotID;
             type = _type;
         }
     };
@@ -101,8 +101,9 @@ public class iMobileHelper {
         }
 
 
-        IM_PARTNER_ID = data.publisher_id.ToString();
-        IM_MEDIA_ID = data.media_id.ToString();
+        var platformData = Application.platform == RuntimePlatform.IPhonePlayer ? data2 : data;
+        IM_PARTNER_ID = platformData.publisher_id.ToString();
+        IM_MEDIA_ID = platformData.media_id.ToString();
 
         adInfo = new AdInfo[] {
             new AdInfo (data.banner_spot_key.ToString(), data2.banner_spot_key.ToString(), IMobileSdkAdsUnityPlugin.AdType.BANNER), // BANNER
@@ -163,6 +164,10 @@ public class iMobileHelper {
     /// <param name="y">Y座標</param>
     public static void Start(int spotNo, IMobileSdkAdsUnityPlugin.AdAlignPosition x, IMobileSdkAdsUnityPlugin.AdValignPosition y, OnAdClickDelegate callback = null)
     {
+        if (!initialized)
+        {
+            return;
+        }
 
         Vector2 result = GetPos(adInfo[spotNo].type, x, y);
 
@@ -205,6 +210,10 @@ public class iMobileHelper {
     /// <param name="spotNo">Spot no.</param>
     public static void Delete(int spotNo)
     {
+        if (!initialized)
+        {
+            return;
+        }
         SetVisible(spotNo, false);
 
         string objectName = CreateGameObjectName(spotNo);
